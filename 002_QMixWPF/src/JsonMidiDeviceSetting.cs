@@ -31,4 +31,16 @@ namespace QMixWPF
 
 		public List<JsonMidiDeviceInfo> MidiDeviceInfo { get; set; } = new List<JsonMidiDeviceInfo>();
 	}
+
+	/// <summary>
+	/// MidiDeviceInfo as saved in the JSON setting file: properties, since System.Text.Json writes
+	/// properties only.
+	/// </summary>
+	public class JsonMidiDeviceInfo
+	{
+		public string Name { get; set; }
+		public string Id { get; set; }
+		public bool IsSelected { get; set; }
+		public string Type { get; set; }
+	}
 }

@@ -1,13 +1,10 @@
 using System.Collections.Concurrent;
-using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-using Xceed.Wpf.AvalonDock.Themes;
 
-using QuickMixerV9;
 
 namespace QMixWPF
 {

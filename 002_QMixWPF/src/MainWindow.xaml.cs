@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Xceed.Wpf.AvalonDock.Controls;
 
 namespace QMixWPF {
     /// <summary>

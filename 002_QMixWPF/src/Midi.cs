@@ -494,7 +494,7 @@ namespace QMixWPF
                         MidiChannelPressureMessage ch_p = (MidiChannelPressureMessage)midiMessage;
                     }
                     break;
-                case MidiMessageType.PitchBend:
+                case MidiMessageType.PitchBendChange:
                     {
                         MidiPitchBendChangeMessage pit = (MidiPitchBendChangeMessage)midiMessage;
                     }

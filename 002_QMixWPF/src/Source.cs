@@ -20,6 +20,12 @@ namespace QMixWPF
         public int[] m_QNo = new int[9];            // Y １～８専用番号
         public BGMList[] m_BGMList = new BGMList[7];   // BGM専用リスト
 
+        // SHIFT_JIS のQシートを読み書きするためにコードページを登録する
+        static Source()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         //
         // コンストラクタ
         //
@@ -373,8 +379,7 @@ namespace QMixWPF
                                     k = -1;
                                     do
                                     {
-                                        char[] sep2 = { '"', ',' };
-                                        k = sline.IndexOfAny(sep2, k + 1);
+                                        k = sline.IndexOf("\",", k + 1);
                                     } while (k > 0 && sline[k - 1] == '\"');
 
                                     camma = k;
