@@ -177,7 +177,7 @@ namespace QMixWPF
         /// <param name="e"></param>
         private void GaugeLevel(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // The slider runs from 0 to 1. The value goes to the player and is also stored in the
+            // The slider runs from 0 to 10. The value goes to the player and is also stored in the
             // settings so the volume is kept.
             m_GaugeLevel = e.NewValue;
             parent.SetVolume(m_GaugeLevel);

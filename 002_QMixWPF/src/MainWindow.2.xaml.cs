@@ -598,8 +598,8 @@ namespace QMixWPF
 
         public void FadeOut(int ch)
         {
-            //再生中でポーズ中でないなら実行
-            if (m_ChStatus[ch].IsPlay && !m_ChStatus[ch].IsPause) {
+            //再生中(グループ 7,8 は常に)でポーズ中でないなら実行
+            if ((ch > 6 || m_ChStatus[ch].IsPlay) && !m_ChStatus[ch].IsPause) {
                 sound.FadingStop(ch);
                 double t = source.GetFOutTime(ch);
                 // The fade goes to silence (0) unless the cue is Fdown, which fades down to the

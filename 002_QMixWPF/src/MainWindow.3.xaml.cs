@@ -876,6 +876,7 @@ namespace QMixWPF
                 rec.m_Title = Dlg.RecordDlg_Title.Text;
                 rec.m_WaveFileName = Dlg.m_WaveFileName;
                 rec.m_WaveFilePath = Dlg.m_WaveFilePath;
+                rec.m_IsContrlCommand = Dlg.m_IsCtrlCommand;
                 rec.m_FaderLevel = Convert.ToDouble(Dlg.RecordDlg_PRE.Text);
                 rec.m_Pan = Convert.ToDouble(Dlg.RecordDlg_PAN.Text);
                 rec.m_FinTime = Convert.ToDouble(Dlg.RecordDlg_Fin.Text);
@@ -888,7 +889,8 @@ namespace QMixWPF
                 // The play copy is replaced only when the source file or the channel changes.
                 if(is_file_changed || new_ch != ch)
                 {
-                    // Delete WaveFile in Play Folder.
+                    // Delete WaveFile in Play Folder, once the record's audio no longer holds it.
+                    rec.AudioClose();
                     rec.DeletePlayFile();
 
                     // Copy WaveFile in Play Folder.
@@ -896,6 +898,8 @@ namespace QMixWPF
 
                     // Backup
                     rec.m_PlayFileName = wav;
+                    rec.SetSoundDevice(source.soundDevice);
+                    rec.AudioOpen(wav);
                 }
 
                 // The dialog's folder is used only when no wave folder is set yet.
@@ -931,6 +935,7 @@ namespace QMixWPF
 
                 // Re-applies the ready Q because the record's Q number or channel may have
                 // changed.
+                source.SortQSheet();
                 source.SetQ(m_CurrentReadyQ);
                 SearchNextQ();
                 CreateQSheetView();

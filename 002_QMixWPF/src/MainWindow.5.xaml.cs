@@ -584,16 +584,22 @@ namespace QMixWPF
 
     private void OnHelp(object sender, RoutedEventArgs e)
     {
-      System.Diagnostics.Process.Start("QMixHelp.pdf");
+      OpenDocument("QMixHelp.pdf");
     }
 
     private void OnHint(object sender, RoutedEventArgs e)
     {
-      System.Diagnostics.Process.Start("QMixHint.pdf");
+      OpenDocument("QMixHint.pdf");
     }
 
     private void OnTutorial(object sender, RoutedEventArgs e) {
-      System.Diagnostics.Process.Start("tutorial.pdf");
+      OpenDocument("tutorial.pdf");
+    }
+
+    // プログラムのフォルダーにある文書を、関連付けられたアプリケーションで開く
+    private static void OpenDocument(string name)
+    {
+      Process.Start(new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, name)) { UseShellExecute = true });
     }
 
     #endregion 各種ダイアログ関係

@@ -212,7 +212,12 @@ namespace QMixWPF {
         /// </summary>
         private void InitialSettingWrite() {
             string user_documents = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            // BGM の設定は BGMClose などで setting に入っているので引き継ぐ
+            Setting bgm_setting = setting;
             setting = new Setting();
+            setting.m_BGMVolume = bgm_setting.m_BGMVolume;
+            setting.m_BGMFOutTime = bgm_setting.m_BGMFOutTime;
+            setting.m_BGMListFileName = bgm_setting.m_BGMListFileName;
 
             // The folder chain is created one level at a time. If LocalApplicationData itself does
             // not exist, nothing is saved, not even the MIDI settings.
@@ -438,6 +443,8 @@ namespace QMixWPF {
                 }
 
                 // ウィンドウに反映させる
+                // トグルの Checked がマスクを作り直すので、保存されたマスクを先に読んでおく
+                uint[] member_group = (uint[])sound.m_MemberGroup.Clone();
                 Ch1OutputM.IsChecked = sound.m_MemberMasterCH[1];
                 Ch2OutputM.IsChecked = sound.m_MemberMasterCH[2];
                 Ch3OutputM.IsChecked = sound.m_MemberMasterCH[3];
@@ -452,19 +459,19 @@ namespace QMixWPF {
                 // 0x04 means group 2. In m_MemberCross and m_MemberCrossGroup, bit 0x01 means X
                 // and bit 0x02 means Y. For example, a channel with m_MemberGroup = 0x06 is
                 // checked for both G1 and G2.
-                Ch1OutputG1.IsChecked = (sound.m_MemberGroup[1] & (uint)0x02) == 0x02;
-                Ch2OutputG1.IsChecked = (sound.m_MemberGroup[2] & (uint)0x02) == 0x02;
-                Ch3OutputG1.IsChecked = (sound.m_MemberGroup[3] & (uint)0x02) == 0x02;
-                Ch4OutputG1.IsChecked = (sound.m_MemberGroup[4] & (uint)0x02) == 0x02;
-                Ch5OutputG1.IsChecked = (sound.m_MemberGroup[5] & (uint)0x02) == 0x02;
-                Ch6OutputG1.IsChecked = (sound.m_MemberGroup[6] & (uint)0x02) == 0x02;
+                Ch1OutputG1.IsChecked = (member_group[1] & (uint)0x02) == 0x02;
+                Ch2OutputG1.IsChecked = (member_group[2] & (uint)0x02) == 0x02;
+                Ch3OutputG1.IsChecked = (member_group[3] & (uint)0x02) == 0x02;
+                Ch4OutputG1.IsChecked = (member_group[4] & (uint)0x02) == 0x02;
+                Ch5OutputG1.IsChecked = (member_group[5] & (uint)0x02) == 0x02;
+                Ch6OutputG1.IsChecked = (member_group[6] & (uint)0x02) == 0x02;
 
-                Ch1OutputG2.IsChecked = (sound.m_MemberGroup[1] & (uint)0x04) == 0x04;
-                Ch2OutputG2.IsChecked = (sound.m_MemberGroup[2] & (uint)0x04) == 0x04;
-                Ch3OutputG2.IsChecked = (sound.m_MemberGroup[3] & (uint)0x04) == 0x04;
-                Ch4OutputG2.IsChecked = (sound.m_MemberGroup[4] & (uint)0x04) == 0x04;
-                Ch5OutputG2.IsChecked = (sound.m_MemberGroup[5] & (uint)0x04) == 0x04;
-                Ch6OutputG2.IsChecked = (sound.m_MemberGroup[6] & (uint)0x04) == 0x04;
+                Ch1OutputG2.IsChecked = (member_group[1] & (uint)0x04) == 0x04;
+                Ch2OutputG2.IsChecked = (member_group[2] & (uint)0x04) == 0x04;
+                Ch3OutputG2.IsChecked = (member_group[3] & (uint)0x04) == 0x04;
+                Ch4OutputG2.IsChecked = (member_group[4] & (uint)0x04) == 0x04;
+                Ch5OutputG2.IsChecked = (member_group[5] & (uint)0x04) == 0x04;
+                Ch6OutputG2.IsChecked = (member_group[6] & (uint)0x04) == 0x04;
 
                 Ch1OutputX.IsChecked = (sound.m_MemberCross[1] & (uint)0x01) == 0x01;
                 Ch2OutputX.IsChecked = (sound.m_MemberCross[2] & (uint)0x01) == 0x01;

@@ -158,7 +158,7 @@ namespace QMixWPF
 					{
 						if (ASIODeviceList[j].IsSelected[i])
 						{
-							audio.SetDeviceInfo(i, 3, j);
+							audio.SetDeviceInfo(i, 3, ASIODeviceList[j].dev_num);
 						}
 					}
 				}
@@ -627,10 +627,25 @@ namespace QMixWPF
 			}
 			else
 			{
-				m_ChVolume[ch] = max_gauge;
+				SetGaugeVolume(ch, max_gauge);
 				parent.SetChFader(ch, max_gauge);
 			}
 			return false;
+		}
+
+		//チャンネル(1～6)またはグループ(7,8)のゲージ値をセットし、ボリュームに反映
+		private void SetGaugeVolume(int ch, double gauge)
+		{
+			if (ch <= 6)
+			{
+				m_ChVolume[ch] = gauge;
+				SetChVolume(ch);
+			}
+			else
+			{
+				m_GroupVolume[ch - 6] = gauge;
+				SetAllVolume();
+			}
 		}
 		//フェードアウト開始（フェードアウトスレッド起動）
 		public bool StartFadeOut(int ch, double fouttime, double min_gauge)
@@ -766,8 +781,7 @@ namespace QMixWPF
 
 				//ゲージ表示を更新(GUIスレッドの場合はメッセージを使うこと）
 				//	ゲージ値からボリューム値を計算し、サウンドドライバーにセットする
-				m_ChVolume[ch] = cur_gauge;
-				SetChVolume(ch);
+				SetGaugeVolume(ch, cur_gauge);
 				//ゲージの移動もグループも変える必要あり
 				if (need_update_gauge == true)
 				{
@@ -806,8 +820,7 @@ namespace QMixWPF
 
 				//ゲージ表示を更新(GUIスレッドの場合はメッセージを使うこと）
 				//	ゲージ値からボリューム値を計算し、サウンドドライバーにセットする
-				m_ChVolume[ch] = cur_gauge;
-				SetChVolume(ch);
+				SetGaugeVolume(ch, cur_gauge);
 				//ゲージの移動もグループも変える必要あり
 				if (need_update_gauge == true)
 				{

@@ -203,6 +203,7 @@ namespace QMixWPF
         public void AddRecord(int ch, Record record)
         {
             m_QSheet[ch].AddRecord(record);
+            m_QSheet[ch].Sorting();
         }
         //
         // ファイルの削除
@@ -621,9 +622,10 @@ namespace QMixWPF
 
                         string autorun = m_QSheet[ch].GetAutoRunTime(qno).ToString();
                         string dtime = m_QSheet[ch].GetDelayTime(qno).ToString();
+                        string pan = m_QSheet[ch].GetPanLevel(qno).ToString();
                         string buf = q_no + "," + ch_no + ","
                             + title + "," + path + "," + faderlevel + "," + fintime + "," + fouttime + ","
-                            + description + "," + group + "," + seq + "," + autorun + "," + dtime + "," + is_output + ",";
+                            + description + "," + group + "," + seq + "," + autorun + "," + dtime + "," + is_output + "," + pan + ",";
 
                         sw.Write(buf + "\n");
                     }
