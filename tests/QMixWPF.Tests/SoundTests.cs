@@ -20,7 +20,8 @@ namespace QMixWPF.Tests
             string wav = TestFiles.WriteWav(Path.Combine(TestFiles.TempDir(), "tone.wav"), 0.3, 0.5);
             string dir = Path.GetFullPath(Environment.GetEnvironmentVariable("WINMM_OUT"));
             Directory.CreateDirectory(dir);
-            var before = Directory.GetFiles(dir).ToHashSet();
+            // The stand-in numbers its outputs from 0 in each run: leave only this play's outputs.
+            Array.ForEach(Directory.GetFiles(dir), File.Delete);
 
             sound.Standby(ch, wav);
             sound.Play(ch);
@@ -32,7 +33,7 @@ namespace QMixWPF.Tests
             Thread.Sleep(500);
             sound.Close(ch);
 
-            var outputs = Directory.GetFiles(dir).Where(f => !before.Contains(f))
+            var outputs = Directory.GetFiles(dir)
                 .OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring("waveout-".Length)))
                 .ToArray();
             Assert.Equal(3, outputs.Length);

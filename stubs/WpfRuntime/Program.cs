@@ -1,6 +1,7 @@
-// Writes IL-only copies of ReadyToRun assemblies: args are the source folder, the target folder
-// and the assembly names. Module initializers are dropped: PresentationCore's loads the native
-// DirectWriteForwarder, and the tests run no WPF code that needs it.
+// Stand-in for the Windows desktop runtime (WPF) on Linux (see WpfRuntime.csproj): writes IL-only
+// copies of ReadyToRun assemblies; args are the source folder, the target folder and the assembly
+// names. Module initializers are dropped: PresentationCore's loads the native DirectWriteForwarder,
+// and no WPF code that needs it runs here.
 using Mono.Cecil;
 
 var resolver = new DefaultAssemblyResolver();
