@@ -66,8 +66,7 @@ namespace QMixWPF.Tests
             source.m_QSheetFileName = Path.Combine(dir, "saved.csv");
             source.SaveQSheet();
 
-            Source reread = ReadSheet(dir, "");
-            reread.m_QSheetFileName = source.m_QSheetFileName;
+            var reread = new Source(null) { soundDevice = TestFiles.NoOutputDevice(), m_QSheetFileName = source.m_QSheetFileName };
             reread.ReadQSheet();
 
             foreach (int ch in new[] { 1, 3, 7 })
