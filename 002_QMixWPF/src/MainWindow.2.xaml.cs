@@ -78,9 +78,13 @@ namespace QMixWPF
                 ch = 5;
             } else if (((Slider)sender).Name == "Ch6Gauge") {
                 ch = 6;
+            } else if (((Slider)sender).Name == "G1Gauge") {
+                ch = 7;
+            } else if (((Slider)sender).Name == "G2Gauge") {
+                ch = 8;
             }            
             if (ch > 0) {
-                // Grabbing a channel fader cancels any running fade, so the slide and the fade
+                // Grabbing a channel or group fader cancels any running fade, so the slide and the fade
                 // timer do not both move the same fader.
                 sound.FadingStop(ch);
             }

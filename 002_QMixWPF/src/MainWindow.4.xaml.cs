@@ -174,15 +174,15 @@ namespace QMixWPF
                     if (dlg.SoundDriverDlg_Group1.SelectedIndex == n) info.IsSelected[1] = true;
                     if (dlg.SoundDriverDlg_Group2.SelectedIndex == n) info.IsSelected[2] = true;
                 }
+                // Stop everything before switching devices so no channel keeps playing on the old
+                // output.
+                AllStop();
+
                 // Apply the new selection, then pass the resulting devices to the cue source so
                 // later records open on them.
                 sound.SelectSoundDriver();
 
                 source.SetSoundDrivers(sound.soundDevice);
-
-                // Stop everything after switching devices so no channel keeps playing on the old
-                // output.
-                AllStop();
                 Mouse.OverrideCursor = Cursors.Arrow;
             }
         }

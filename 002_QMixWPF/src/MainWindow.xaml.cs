@@ -432,10 +432,7 @@ namespace QMixWPF {
                         }
 
                         // slow 中のボリューム
-                        sound.m_SlowVolPointHigh = setting.m_SlowVolPointHigh;
-                        sound.m_SlowPointSubstVolHigh = setting.m_SlowPointSubstVolHigh;
-                        sound.m_SlowVolPointLow = setting.m_SlowVolPointLow;
-                        sound.m_SlowPointSubstVolLow = setting.m_SlowPointSubstVolLow;
+                        sound.SetSettingParam(setting.m_SlowVolPointLow, setting.m_SlowPointSubstVolLow, setting.m_SlowVolPointHigh, setting.m_SlowPointSubstVolHigh);
 
                         m_IsQListAutoScroll = setting.m_IsQListAutoScroll;
                         m_QListDispBackRecord = setting.m_QListDispBackRecord;
