@@ -958,6 +958,7 @@ namespace QMixWPF
             }
             source.ClearAllQSheet();
             source.CreateQSheet();
+            source.m_QSheetFileName = null;
             // The cached cue list is dropped, so the view is built from the newly created empty
             // sheet.
             m_QList = null;

@@ -875,7 +875,6 @@ namespace QMixWPF
                 rec.SetAtimeString(Dlg.RecordDlg_ATime.Text);
                 rec.m_Title = Dlg.RecordDlg_Title.Text;
                 rec.m_WaveFileName = Dlg.m_WaveFileName;
-                rec.m_WaveFilePath = Dlg.m_WaveFilePath;
                 rec.m_IsContrlCommand = Dlg.m_IsCtrlCommand;
                 rec.m_FaderLevel = Convert.ToDouble(Dlg.RecordDlg_PRE.Text);
                 rec.m_Pan = Convert.ToDouble(Dlg.RecordDlg_PAN.Text);
@@ -901,6 +900,9 @@ namespace QMixWPF
                     rec.SetSoundDevice(source.soundDevice);
                     rec.AudioOpen(wav);
                 }
+                // Set after the old play file is deleted: while the path is the old one, a play
+                // file that is the source file itself is spared.
+                rec.m_WaveFilePath = Dlg.m_WaveFilePath;
 
                 // The dialog's folder is used only when no wave folder is set yet.
                 if(source.m_WaveFileFolder == null || source.m_WaveFileFolder == "")

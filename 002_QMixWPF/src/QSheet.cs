@@ -477,6 +477,12 @@ namespace QMixWPF
             }
             else
             {
+                // A play file that is the wave file itself moves with it; a decoded copy is made
+                // again by the caller.
+                if (rec.m_PlayFileName == rec.m_WaveFilePath)
+                {
+                    rec.m_PlayFileName = new_dir + "\\" + fname;
+                }
                 rec.m_WaveFilePath = new_dir + "\\" + fname;
             }
         }
@@ -486,6 +492,7 @@ namespace QMixWPF
             {
                 return;
             }
+            m_Record[qno].AudioClose();
             m_Record[qno].DeletePlayFile();
         }
         public void SetPlayFile(int qno, string playfile)

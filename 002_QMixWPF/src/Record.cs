@@ -312,7 +312,7 @@ namespace QMixWPF
         /// <param name="fname">オーディオファイル名_</param>
         public void AudioOpen(string fname)
         {
-            if (fname == null || fname.Length == 0)
+            if (fname == null || fname.Length == 0 || !File.Exists(fname))
             {
                 return;
             }

@@ -130,6 +130,7 @@ namespace QMixWPF
                         play = await parent.DecodeFileAsync(original, false);
 
                     sheet.SetPlayFile(qno, play);
+                    sheet.SetSoundDriver(qno, soundDevice);
                 }
             }
 
@@ -305,6 +306,8 @@ namespace QMixWPF
                                 qsheet.SetPlayFile(qno, play1);
                             }
                         }
+                        // The record's audio is opened again on its play file in the new folder.
+                        qsheet.SetSoundDriver(qno, soundDevice);
                     }
                 }
             }

@@ -139,6 +139,55 @@ namespace QMixWPF.Tests
         }
 
         [Fact]
+        public void SheetNamingAMissingFileLoadsEveryRecordWithNoAudioForIt()
+        {
+            Source source = ReadSheet(TestFiles.TempDir(),
+                "1,1,a,bell.wav,8,0,0,,0,1,0,0,0,0,\n" +
+                "2,1,b,missing.wav,8,0,0,,0,1,0,0,0,0,\n" +
+                "3,1,c,rain.wav,8,0,0,,0,1,0,0,0,0,\n");
+
+            Assert.Equal(3, source.GetQSize(1));
+            Assert.Null(source.GetQRecord(1, 1).m_SoundSet.meter_reader);
+            Assert.NotNull(source.GetQRecord(1, 2).m_SoundSet.meter_reader);
+        }
+
+        [Fact]
+        public void ChangeDirPlaysAWavRecordFromTheNewFolder()
+        {
+            Source source = ReadSheet(TestFiles.TempDir(), "1,1,a,rain.wav,8,0,0,,0,1,0,0,0,0,\n");
+            string folder = TestFiles.TempDir();
+            string moved = TestFiles.WriteWav(folder + "\\rain.wav", 0.05);
+
+            source.ChangeDir(folder);
+
+            Record rec = source.GetQRecord(1, 0);
+            Assert.Equal(moved, rec.m_WaveFilePath);
+            Assert.Equal(moved, rec.m_PlayFileName);
+            Assert.Equal(moved, rec.m_SoundSet.audio_file_readers[0].FileName);
+        }
+
+        [Fact]
+        public void PlayFileIsDeletedWithItsAudioClosedAndAWavSourceNever()
+        {
+            string dir = TestFiles.TempDir();
+            Source source = ReadSheet(dir,
+                "1,1,a,bell.wav,8,0,0,,0,1,0,0,0,0,\n" +
+                "2,1,b,rain.wav,8,0,0,,0,1,0,0,0,0,\n");
+            // Record b plays a decoded copy, as an ogg's record does.
+            Record copied = source.GetQRecord(1, 1);
+            copied.m_PlayFileName = TestFiles.WriteWav(Path.Combine(dir, "decoded.wav"), 0.05);
+            copied.AudioOpen();
+
+            source.RemoveRecord(1, 1, true);
+            source.RemoveRecord(1, 0, true);
+
+            Assert.False(File.Exists(copied.m_PlayFileName));
+            Assert.All(copied.m_SoundSet.audio_file_readers, Assert.Null);
+            Assert.Null(copied.m_SoundSet.meter_reader);
+            Assert.True(File.Exists(dir + "\\bell.wav"));
+        }
+
+        [Fact]
         public void RecordFormatsItsAutoRunTimeAndOutputGroups()
         {
             var rec = new Record();
