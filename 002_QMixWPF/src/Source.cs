@@ -115,12 +115,19 @@ namespace QMixWPF
         {
             QSheet sheet = m_QSheet[ch];
             string play = sheet.GetPlayFilePath(qno);
+            if (path != sheet.GetWaveFileName(qno))
+            {
+                // The old play file goes while the record still names its old file, so a WAV that is
+                // its own play file is spared. The new file plays itself; an ogg waits for its copy.
+                sheet.DeletePlayFile(qno);
+                play = path.EndsWith(".ogg") ? null : path;
+            }
             sheet.SaveRecord(qno, rq, ch, title, m_WaveFileFolder, path, play, gauge, pan, description, fintime, fouttime);
 
             if (sheet.IsWaveFileCompressed(qno))
             {
                 string original = sheet.GetWaveFilePath(qno);
-                if (original != path)
+                if (original != path || play == null)
                 {
                     sheet.DeletePlayFile(qno);
 

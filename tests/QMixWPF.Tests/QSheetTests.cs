@@ -167,6 +167,20 @@ namespace QMixWPF.Tests
         }
 
         [Fact]
+        public void SavingACueUnderAnotherWavPlaysItAndKeepsTheOldWav()
+        {
+            string dir = TestFiles.TempDir();
+            Source source = ReadSheet(dir, "1,1,a,bell.wav,8,0,0,,0,1,0,0,0,0,\n");
+
+            source.SaveData(1, 0, 1, 8, 0, "a", "rain.wav", "", 0, 0);
+
+            Record rec = source.GetQRecord(1, 0);
+            Assert.Equal(dir + "\\rain.wav", rec.m_PlayFileName);
+            Assert.Equal(dir + "\\rain.wav", rec.m_SoundSet.audio_file_readers[0].FileName);
+            Assert.True(File.Exists(dir + "\\bell.wav"));
+        }
+
+        [Fact]
         public void PlayFileIsDeletedWithItsAudioClosedAndAWavSourceNever()
         {
             string dir = TestFiles.TempDir();
