@@ -115,7 +115,7 @@ namespace QMixWPF
         {
             QSheet sheet = m_QSheet[ch];
             string play = sheet.GetPlayFilePath(qno);
-            if (path != sheet.GetWaveFileName(qno))
+            if (path != sheet.GetWaveFileName(qno) && path != sheet.GetWaveFilePath(qno))
             {
                 // The old play file goes while the record still names its old file, so a WAV that is
                 // its own play file is spared. The new file plays itself; an ogg waits for its copy.
