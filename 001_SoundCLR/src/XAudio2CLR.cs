@@ -282,7 +282,9 @@ namespace SoundCLR
 			// can take a wide-character pointer.
 			IntPtr intPtr = Marshal.StringToHGlobalUni(id);
 			ptr = (char*)intPtr.ToPointer();
-			return Module1.vj(audio, group, ptr);
+			bool result = Module1.vj(audio, group, ptr);
+			Marshal.FreeHGlobal(intPtr);
+			return result;
 		}
 
 		/// <summary>SoundCLR.AudioCLI.ReleaseDrivers()</summary>
@@ -312,7 +314,9 @@ namespace SoundCLR
 			char* ptr;
 			IntPtr intPtr = Marshal.StringToHGlobalUni(fname);
 			ptr = (char*)intPtr.ToPointer();
-			return Module1.vw(audio, ch, ptr);
+			bool result = Module1.vw(audio, ch, ptr);
+			Marshal.FreeHGlobal(intPtr);
+			return result;
 		}
 
 		/// <summary>SoundCLR.AudioCLI.Start(System.Int32)</summary>
