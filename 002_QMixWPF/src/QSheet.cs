@@ -404,7 +404,7 @@ namespace QMixWPF
             string ext = "";
             if (index >= 0)
             {
-                ext = fname.Substring(index + 1);
+                ext = fname.Substring(index + 1).ToLower();
             }
 
             return ext;
@@ -413,7 +413,7 @@ namespace QMixWPF
         public bool IsWaveFileCompressed(int qno)
         {
             var ext = GetWaveFileExt(qno);
-            // Only the lowercase extension "ogg" counts as compressed. The test is case-sensitive.
+            // Only the extension "ogg", in any case, counts as compressed.
             if (ext == "ogg")
             {
                 return true;

@@ -90,7 +90,7 @@ namespace QMixWPF
             int p = path.LastIndexOf('.');
             if (p > 0)
             {
-                string ext = path.Substring(p + 1);
+                string ext = path.Substring(p + 1).ToLower();
                 if (ext == "wav")
                 {
                     playpath = path;
@@ -120,7 +120,7 @@ namespace QMixWPF
                 // The old play file goes while the record still names its old file, so a WAV that is
                 // its own play file is spared. The new file plays itself; an ogg waits for its copy.
                 sheet.DeletePlayFile(qno);
-                play = path.EndsWith(".ogg") ? null : path;
+                play = path.EndsWith(".ogg", StringComparison.OrdinalIgnoreCase) ? null : path;
             }
             sheet.SaveRecord(qno, rq, ch, title, m_WaveFileFolder, path, play, gauge, pan, description, fintime, fouttime);
 
@@ -344,7 +344,7 @@ namespace QMixWPF
                 while (!sr.EndOfStream)
                 {
                     sline = sr.ReadLine();
-                    if (sline[0] != '#')
+                    if (sline.Length > 0 && sline[0] != '#')
                     {
                         ++line;
                         if (line == 1)
@@ -376,22 +376,23 @@ namespace QMixWPF
 
                             while (true)
                             {
+                                sline = sline.Trim();
                                 if (sline.Length == 0)
                                 {
                                     break;
                                 }
 
-                                sline.Trim();
                                 string str;
                                 int k;
                                 if (sline[0] == '\"')
                                 {
                                     // 名称にコンマ'"'が含まれていたら
-                                    k = -1;
+                                    // The closing quote follows an even run of doubled quotes.
+                                    k = 0;
                                     do
                                     {
                                         k = sline.IndexOf("\",", k + 1);
-                                    } while (k > 0 && sline[k - 1] == '\"');
+                                    } while (k > 0 && (k - 1 - sline.Substring(1, k - 1).TrimEnd('"').Length) % 2 == 1);
 
                                     camma = k;
                                     if (camma >= 0)
@@ -996,7 +997,7 @@ namespace QMixWPF
                 while (!sr.EndOfStream)
                 {
                     str = sr.ReadLine();
-                    if (str[0] != '#')
+                    if (str.Length > 0 && str[0] != '#')
                     {
                         char[] separator = { '\n', '\r' };
                         str = str.TrimEnd(separator);
@@ -1008,7 +1009,7 @@ namespace QMixWPF
                 while (!sr.EndOfStream)
                 {
                     str = sr.ReadLine();
-                    if (str[0] != '#')
+                    if (str.Length > 0 && str[0] != '#')
                     {
                         string[] array = str.Split(',');
                         if (array.Length >= 2)

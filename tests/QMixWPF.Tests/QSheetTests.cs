@@ -25,9 +25,10 @@ namespace QMixWPF.Tests
         public void ReadQSheetMakesEveryRecordOfTheCsv()
         {
             string dir = TestFiles.TempDir();
+            TestFiles.WriteWav(dir + "\\RAIN.WAV", 0.05);
             Source source = ReadSheet(dir,
-                "2,3,\"開幕, ベル\",bell.wav,7.50,1.5,2.5,客席,3,1,1500,200,1,-4,\n" +
-                "1,1,雨音,rain.wav,8.00,0,0,,0,0,0,0,0,,\n");
+                "2,3,\"開幕, ベル\",bell.wav,7.50,1.5,2.5,客席,3,1,1500,200,1,-4,\n\n" +
+                "1,1,雨音,RAIN.WAV,8.00,0,0,,0,0,0,0,0,,\n");
 
             Assert.Equal(dir, source.m_WaveFileFolder);
             Assert.Equal(1, source.GetQSize(1));
@@ -50,6 +51,7 @@ namespace QMixWPF.Tests
             Assert.NotNull(rec.m_SoundSet.meter_reader);
             Record rain = source.GetQRecord(1, 0);
             Assert.Equal("雨音", rain.m_Title);
+            Assert.Equal(dir + "\\RAIN.WAV", rain.m_PlayFileName);
             Assert.False(rain.m_IsSeqIn);
             Assert.False(rain.m_IsSelOutput);
             Assert.Equal(0, rain.m_Pan);
@@ -61,7 +63,7 @@ namespace QMixWPF.Tests
             string dir = TestFiles.TempDir();
             Source source = ReadSheet(dir,
                 "2,3,\"開幕 \"\"ベル\"\", 客席\",bell.wav,7.50,1.5,2.5,客席,3,1,1500,200,1,-0.5,\n" +
-                "1,1,雨音,rain.wav,8.00,0,0,,0,0,0,0,0,0.25,\n" +
+                "1,1,\",雨音 \"\"小\"\"\",rain.wav,8.00,0,0,,0,0,0,0,0,0.25,\n" +
                 "3,7,G1 UP,FUP,6.00,4,0,,0,1,0,0,0,0,\n");
             source.m_QSheetFileName = Path.Combine(dir, "saved.csv");
             source.SaveQSheet();
@@ -90,6 +92,7 @@ namespace QMixWPF.Tests
                 Assert.Equal(a.m_Pan, b.m_Pan);
             }
             Assert.Equal("開幕 \"ベル\", 客席", reread.GetQRecord(3, 0).m_Title);
+            Assert.Equal(",雨音 \"小\"", reread.GetQRecord(1, 0).m_Title);
             Assert.Equal(-0.5, reread.GetQRecord(3, 0).m_Pan);
             Assert.True(reread.GetQRecord(7, 0).m_IsContrlCommand);
         }
@@ -233,6 +236,7 @@ namespace QMixWPF.Tests
             list.AddFile("c.wav", true);
             string file = Path.Combine(TestFiles.TempDir(), "list.lst");
             source.SaveBGMFile(file, list);
+            File.AppendAllText(file, "\n");
 
             BGMList read = source.OpenBGMFile(0, file);
             Assert.Equal("C:\\bgm", read.m_Folder);
