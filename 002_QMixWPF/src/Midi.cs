@@ -343,8 +343,13 @@ namespace QMixWPF
                         midi_ch = note.Channel;
                         midi_val = note.Velocity;
                         // Channel 0 (shown as MIDI channel 1) works as the global cue trigger; any
-                        // other channel starts playback on the channel with that number.
-                        if (midi_ch == 0)
+                        // other channel starts playback on the channel with that number. Velocity
+                        // 0 is a key release, handled as a Note Off with velocity 0.
+                        if (midi_val == 0)
+                        {
+                            command_mes = 17;//MIDI_NOTEOFF;
+                        }
+                        else if (midi_ch == 0)
                         {
                             if (m_Assign_NoteOn == true)
                             {
@@ -584,11 +589,13 @@ namespace QMixWPF
         /// <summary>
         /// Shared by the Windows Runtime handler and the timer path. onoff carries either an on/off
         /// flag or a controller value depending on the command. midi_ch is 0 to 15 and is used
-        /// directly as an index.
+        /// directly as an index, so the channel commands of channels above 8, which the mixer does
+        /// not have, are dropped.
         /// </summary>
         public void MidiInProc(uint command_mes, uint onoff, uint midi_ch, uint vol)
         {
             int ch = (int)midi_ch;
+            if (ch >= MidiFader.Length && command_mes >= 11 && command_mes != 12) command_mes = 0;
 
             switch (command_mes)
             {
@@ -723,8 +730,8 @@ namespace QMixWPF
             {
                 double db = 0;
 
-                // Indexes 1..8 are valid for the arrays, which hold 9 entries; a controller on
-                // channel 9 or higher would go outside them.
+                // Indexes 1..8 are valid for the arrays, which hold 9 entries; MidiInProc drops
+                // channels 9 and higher.
                 if (m_IsMidiFaderRelative[ch] == true)
                 {
                     //	現在ゲージ値が０の場合はなにもしない
@@ -804,7 +811,8 @@ namespace QMixWPF
             }
 
             // Writes pan directly to sound state from the calling thread, and it is not blocked by
-            // the fader disable flag.
+            // the fader disable flag. The groups (7 and 8) have no pan.
+            if (ch >= parent.sound.m_FaderPan.Length) return;
             parent.sound.m_FaderPan[ch] = dPan;
             parent.sound.SetChVolume(ch);
         }

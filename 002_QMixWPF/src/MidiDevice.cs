@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 using NAudio.Midi;
 
@@ -7,7 +8,8 @@ namespace QMixWPF
 {
     /// <summary>
     /// Turns raw NAudio MIDI input into a FIFO of numeric commands that the caller drains with
-    /// GetMessage. The filter flags pick which command code each incoming message becomes.
+    /// GetMessage. The filter flags pick which command code each incoming message becomes. The
+    /// driver's callback thread adds to the FIFO while the caller drains it, so both lock it.
     /// </summary>
     public class MidiDevice
     {
@@ -92,6 +94,7 @@ namespace QMixWPF
 
         //---------------------------------------------
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public int GetMessageListSize()
         {
             if (m_TopIndex < 0)
@@ -110,6 +113,7 @@ namespace QMixWPF
         /// Copies the oldest pending message into the ref arguments and removes it from the queue.
         /// It returns false, leaving the arguments unchanged, when nothing is pending.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool GetMessage(ref uint command_mes, ref uint midi_ch, ref uint onoff, ref uint vol)
         {
             if (m_MessageBuf.Count == 0)
@@ -130,6 +134,7 @@ namespace QMixWPF
             RemoveMessage();
             return true;
         }
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void AddMessage(
         uint command_mes,
         uint midi_ch = 0,
@@ -143,8 +148,8 @@ namespace QMixWPF
             buf.onoff = onoff;
             buf.vol = vol;
             m_MessageBuf.Add(buf);
-            // Every message is appended to the list and nothing is ever removed from it, so the
-            // list keeps growing and m_EndIndex is always its last position.
+            // Every message is appended to the list, which is emptied once all are read, so
+            // m_EndIndex is always its last position.
             m_EndIndex = m_MessageBuf.Count - 1;
             // When the queue was empty, the new entry becomes the head as well as the tail.
             if (m_TopIndex < 0)
@@ -158,8 +163,9 @@ namespace QMixWPF
             MidiParam buf = m_MessageBuf[m_TopIndex];
             if (m_TopIndex == m_EndIndex)
             {
-                // Reading the last pending entry resets both indices to -1, which later calls take
-                // to mean the queue is empty.
+                // Reading the last pending entry empties the list and resets both indices to -1,
+                // which later calls take to mean the queue is empty.
+                m_MessageBuf.Clear();
                 m_TopIndex = m_EndIndex = -1;
             }
             else if (m_TopIndex > m_EndIndex)
@@ -245,6 +251,8 @@ namespace QMixWPF
             }
             uint command = data0 >> 4;
             uint chNo = mm;
+            // A note-on with velocity 0 is a key release, handled as a note-off.
+            if (command == 0x9 && data2 == 0) command = 0x8;
 
             // Channel 0 has its own command mapping. Channels 1-15 use the mapping below, and
             // their channel number is passed on with the command.
@@ -379,8 +387,7 @@ namespace QMixWPF
                 case 0x9:
                     {
                         uint velocity = data2;
-                        // For channels 1-15, note-on queues command 18 with the velocity. A
-                        // velocity of 0 is not treated specially.
+                        // For channels 1-15, note-on queues command 18 with the velocity.
                         AddMessage(18, chNo, 0, velocity);
                     }
                     break;

@@ -331,12 +331,14 @@ namespace QMixWPF
                     if (send.asio_output != null) send.asio_output.Init(waveChannel32);
 
                     // Stored only when Init succeeds; after a failure the reader and channel for
-                    // that output are left undisposed, and that slot stays as it was.
+                    // that output are disposed, and that slot stays as it was.
                     this.m_SoundSet.audio_file_readers[di] = audioFile;
                     this.m_SoundSet.wave_channels[di] = waveChannel32;
                 }
                 catch (System.Exception)
                 {
+                    waveChannel32.Dispose();
+                    audioFile.Dispose();
                     continue;
                 }
             }

@@ -20,10 +20,13 @@ namespace QMixWPF
 
         /// <summary>
         /// Device codes: 0 is WaveOut, 1 is no output, 2 is WASAPI, 3 is ASIO. Previous outputs are
-        /// dropped without being disposed.
+        /// disposed, so their devices are free for the new ones.
         /// </summary>
         public void CreateSoundDriver(int device, int dev_num, bool is_exclusive = false)
         {
+            wave_output?.Dispose();
+            wasapi_output?.Dispose();
+            asio_output?.Dispose();
             wave_output = null;
             wasapi_output = null;
             asio_output = null;
@@ -65,9 +68,10 @@ namespace QMixWPF
             }
             try
             {
-                // The WASAPI output uses pull mode off and 0 latency; on failure it stays null and
-                // the error goes only to the console.
-                wasapi_output = new WasapiOut(mmdevice, sharemode,false,0);
+                // The WASAPI output uses pull mode off and NAudio's default latency of 200 ms, which
+                // its polling thread sleeps half of; on failure it stays null and the error goes
+                // only to the console.
+                wasapi_output = new WasapiOut(mmdevice, sharemode,false,200);
             }
             catch (Exception ex)
             {

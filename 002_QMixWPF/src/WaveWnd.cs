@@ -252,10 +252,13 @@ namespace QMixWPF
                     soundDriver.asio_output?.Dispose();
                     soundDriver.asio_output = null;
 
+                    audio_file_readers[i]?.Dispose();
                     audio_file_readers[i] = null;
 
+                    wave_channels[i]?.Dispose();
                     wave_channels[i] = null;
 
+                    meter_reader?.Dispose();
                     meter_reader = null;
                 }
             }
@@ -318,14 +321,16 @@ namespace QMixWPF
 
         private void OnTimedProc(Object source, ElapsedEventArgs e)
         {
-            if (audio_file_readers is null || audio_file_readers[0] is null)
+            // Read once, since Close may clear the slot on another thread.
+            AudioFileReader? reader = audio_file_readers?[0];
+            if (reader is null)
             {
                 dwOffSet = 0;
                 return;
             }
             // The offset is rebuilt from time rather than from Position, which keeps it in units
             // of the meter's byte rate.
-            dwOffSet = (long)(audio_file_readers[0].CurrentTime.TotalSeconds * m_AvgBytePerSec);
+            dwOffSet = (long)(reader.CurrentTime.TotalSeconds * m_AvgBytePerSec);
         }
 
         public long GetPlayPos(ref int min1, ref int sec1, ref int msec1, ref int min2, ref int sec2, ref int msec2)
@@ -402,9 +407,9 @@ namespace QMixWPF
 
             int n = meter_reader.BlockAlign;
             // The offset is rounded down to a whole frame. The right sample sits half a frame
-            // later, which assumes a stereo layout.
+            // later in stereo; mono meters its one sample on both sides.
             int offSet = (int)(dwOffSet / n) * n;
-            int offSetR = offSet + (n / 2);
+            int offSetR = meter_reader.WaveFormat.Channels > 1 ? offSet + (n / 2) : offSet;
             if (offSet + n > audio_buffer.Length)
             {
                 levelL = 0;
