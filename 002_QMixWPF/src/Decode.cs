@@ -46,8 +46,10 @@ namespace QMixWPF
 
         async Task<bool> DecodeAsync()
         {
-            // Stops when either file cannot be opened, so the transcoder never gets a null file.
+            // Stops when either file cannot be opened, so the transcoder never gets a null file; the
+            // caller polls IsCanceled for it.
             if( await this.OpenStrageAsync() == false ) {
+                this.IsCanceled = true;
                 return false;
             }
 
@@ -67,7 +69,7 @@ namespace QMixWPF
             }
             catch (Exception ex)
             {
-                // Errors are only logged; the caller sees false.
+                // Errors are only logged; the caller sees false and DecodeAsync sets IsCanceled.
                 Console.WriteLine(string.Format("Generic Exception Handler: {0}", ex.ToString()));
                 return false;
             }
@@ -102,8 +104,8 @@ namespace QMixWPF
                         MessageBox.Show("コード変換できません");
                         break;
                 }
-                // Neither completion flag is set on this path; the caller must rely on the false
-                // result.
+                // DecodeFile hides the false result, so the polling caller learns of it here.
+                this.IsCanceled = true;
                 return false;
             }
             return true;
@@ -116,9 +118,10 @@ namespace QMixWPF
 
         void TranscodeComplete(IAsyncActionWithProgress<double> asyncInfo, AsyncStatus status)
         {
-            asyncInfo.GetResults();
             if (asyncInfo.Status == AsyncStatus.Completed)
             {
+                // GetResults throws for an error status, so it is read only on success.
+                asyncInfo.GetResults();
                 // 変換終了正常終了
                 this.IsCompleted = true;
             }
@@ -148,7 +151,7 @@ namespace QMixWPF
 
             try
             {
-                var vorbis = new NVorbis.VorbisReader(filename);
+                using var vorbis = new NVorbis.VorbisReader(filename);
                 if (vorbis == null)
                 {
                     MessageBox.Show("NVorbis起動失敗。oggファイルデコードできませんでした");
@@ -210,7 +213,8 @@ namespace QMixWPF
                             writer.Write((short)val);
                         }
                         total += size;
-                        this.progress_percent = (double)total / (double)sampleNum * 100.0;
+                        // total counts interleaved values, sampleNum frames of every channel.
+                        this.progress_percent = (double)total / (double)(sampleNum * vorbis.Channels) * 100.0;
                     } while (size > 0);
 
                     writer.Flush();
