@@ -340,9 +340,10 @@ namespace QMixWPF
                 {
                     folder = fname;
                 }
-                // The comparison is an ordinal, case-sensitive string match. A path that differs
-                // only in letter case is kept whole.
-                if (folder == BGMListDlg_Folder.Text)
+                // The comparison is an ordinal, case-sensitive string match, and the folder must
+                // end at a separator. A path that differs only in letter case, or the folder
+                // itself, is kept whole.
+                if (folder == BGMListDlg_Folder.Text && fname.Length > len && fname[len] == '\\')
                 {
                     fname = fname.Substring(len + 1);
                 }

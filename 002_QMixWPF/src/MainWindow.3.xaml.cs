@@ -954,8 +954,8 @@ namespace QMixWPF
 
         private void OnCallQ(object sender, RoutedEventArgs e)
         {
-            // double.Parse throws on empty or non-numeric text; a Q of zero or less is ignored.
-            double q = double.Parse(NextQ.Text);
+            // Empty or non-numeric text reads as 0; a Q of zero or less is ignored.
+            double.TryParse(NextQ.Text, out double q);
             if(q <= 0)
                 return;
 

@@ -221,8 +221,8 @@ namespace QMixWPF
             string strTime;
             string strRemain;
 
-            // The call returns seconds in hundredths. Dividing by 100 leaves whole seconds, but
-            // "D1" pads only to one digit, so 4200 shows as ":42".
+            // The call fills minutes, seconds and milliseconds into hour, min and sec. Dividing the
+            // milliseconds by 100 leaves tenths, so 1 min 5.42 s shows as "1:05.4".
             sec /= 100;
             r_sec /= 100;
 
@@ -673,8 +673,7 @@ namespace QMixWPF
         }
         private void OnChDataToSheet(object sender, RoutedEventArgs e)
         {
-            // These values carry over between channels: a channel whose numeric field is empty
-            // reuses the value parsed for the previous channel, not 0.
+            // A channel whose numeric field is empty saves 0 for it.
             double qno = 0;
             string title = null;
             string filename = null;
@@ -683,6 +682,7 @@ namespace QMixWPF
 
             for (int ch = 1; ch <= 6; ch++)
             {
+                qno = preset = pan = fin = fout = 0;
                 switch (ch)
                 {
                     case 1:
@@ -767,7 +767,7 @@ namespace QMixWPF
             // Renumber the rows in view order to 1, 2, 3 and so on. Rows that share a Q number
             // keep sharing one, for example 1, 1.5, 1.5, 3 become 1, 2, 2, 3.
             double qno = 1;
-            double qno0 = 0;
+            double qno0 = double.NaN;
 
             for (int i = 0; i < QSheetListView.Items.Count; i++)
             {
@@ -779,9 +779,9 @@ namespace QMixWPF
                 Record item = source.GetQRecord(ch, index);
                 if (item != null)
                 {
-                    // 0 is the "not yet seen" marker, so a first row whose Q number is 0 leaves
-                    // the marker unset, and the next row does not advance the count.
-                    if (qno0 == 0) qno0 = q;
+                    // NaN is the "not yet seen" marker, so even a first row whose Q number is 0
+                    // sets it.
+                    if (double.IsNaN(qno0)) qno0 = q;
                     else if (qno0 != q)
                     {
                         qno0 = q; qno++;

@@ -48,17 +48,14 @@ namespace QMixWPF
         ext = ext.ToLower();
       }
       string oggname = fname;
-      // Ogg files are first decoded to another file, and that file is what gets played. For
-      // channels above 0, the decoded name is kept on the channel list entry, while
-      // m_PlayingBGMFileName keeps the source name.
+      // Ogg files are first decoded to another file, and that file is what gets played. The
+      // decoded name is kept on the channel list entry, while m_PlayingBGMFileName keeps the
+      // source name.
       if (ext == "ogg")
       {
         oggname = DecodeFile(fname, true);
-        if (ch > 0)
-        {
-          source.m_BGMList[ch].m_TmpPlayingBGMCompFile = oggname;
-          m_PlayingBGMFileName = fname;
-        }
+        source.m_BGMList[ch].m_TmpPlayingBGMCompFile = oggname;
+        m_PlayingBGMFileName = fname;
       }
       else
       {
@@ -172,8 +169,8 @@ namespace QMixWPF
 
     private void BGMClose()
     {
-      // double.Parse throws if the fade-out time box does not hold a number.
-      setting.m_BGMFOutTime = double.Parse(m_BGMListDlg.BGMListDLG_FOTime.Text);
+      // A fade-out time box that does not hold a number keeps the saved time.
+      if (double.TryParse(m_BGMListDlg.BGMListDLG_FOTime.Text, out double fotime)) setting.m_BGMFOutTime = fotime;
       setting.m_BGMListFileName = m_BGMListDlg.BGMListDlg_File.Text;
 
       // IsClose is set before Close so the dialog can tell a real close apart from a user close.
@@ -234,8 +231,9 @@ namespace QMixWPF
     private void AutoRunTimerStart()
     {
       m_AutoRunTimeWatch.Start();
-      // A new timer is created on each start. The stop method is the only place that stops and
-      // drops it, so calling start twice without a stop leaves the first timer ticking.
+      // A new timer is created on each start, so a timer still running from an earlier start is
+      // stopped first and only one ticks.
+      AutoRunTimer?.Stop();
       AutoRunTimer = new DispatcherTimer();
       AutoRunTimer.Interval = TimeSpan.FromMilliseconds(m_AutoRunTimerInterval);
       AutoRunTimer.Tick += new EventHandler(AutoRunTimerTick);

@@ -378,7 +378,7 @@ namespace QMixWPF {
                 if (read_setting) {
                     // XML ファイルから読み込む
                     XmlSerializer serializer = new XmlSerializer(typeof(Setting));
-                    StreamReader sr = new StreamReader(
+                    using StreamReader sr = new StreamReader(
                         user_documents,
                         new System.Text.UTF8Encoding(false));
                     setting = (Setting)serializer.Deserialize(sr);
@@ -395,9 +395,9 @@ namespace QMixWPF {
                         ver = strs[0] + "." + strs[1];
                     }
                     // If the text does not parse, version stays 0.0 and falls below 9.2, so the
-                    // saved file is dropped and defaults are used. The parse follows the current
-                    // culture, so a locale with a comma decimal separator also ends up at 0.0.
-                    double.TryParse(ver, out version);
+                    // saved file is dropped and defaults are used. The text is always written with
+                    // a dot, so it is parsed the same in every culture.
+                    double.TryParse(ver, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out version);
                     // Files older than 9.2 are discarded as a whole: setting is replaced by a
                     // fresh Setting and the method returns before any value reaches the controls.
                     // The Out check boxes set in the constructor therefore stay on.

@@ -121,13 +121,13 @@ namespace QMixWPF
             {
                 // ASIO on the master locks both groups and resets them to item 0, so a later OK
                 // compares the master index against 0.
-                SoundDriverDlg_Group1.IsEnabled = false;
-                SoundDriverDlg_Group2.IsEnabled = false;
                 // Setting SelectedIndex raises OnSelchangedGroup1/2, which can re-enable or
-                // disable controls; if item 0 of a group list is itself ASIO, that handler will
-                // lock Master in turn.
+                // disable controls, so the groups are locked after it; if item 0 of a group list
+                // is itself ASIO, that handler will lock Master in turn.
                 SoundDriverDlg_Group1.SelectedIndex = 0;
                 SoundDriverDlg_Group2.SelectedIndex = 0;
+                SoundDriverDlg_Group1.IsEnabled = false;
+                SoundDriverDlg_Group2.IsEnabled = false;
             }
             else
             {
@@ -153,10 +153,10 @@ namespace QMixWPF
 
             if (info.Type == "ASIO")
             {
-                SoundDriverDlg_Master.IsEnabled = false;
-                SoundDriverDlg_Group2.IsEnabled = false;
                 SoundDriverDlg_Master.SelectedIndex = 0;
                 SoundDriverDlg_Group2.SelectedIndex = 0;
+                SoundDriverDlg_Master.IsEnabled = false;
+                SoundDriverDlg_Group2.IsEnabled = false;
             }
             else
             {
@@ -180,10 +180,10 @@ namespace QMixWPF
 
             if (info.Type == "ASIO")
             {
-                SoundDriverDlg_Master.IsEnabled = false;
-                SoundDriverDlg_Group1.IsEnabled = false;
                 SoundDriverDlg_Master.SelectedIndex = 0;
                 SoundDriverDlg_Group1.SelectedIndex = 0;
+                SoundDriverDlg_Master.IsEnabled = false;
+                SoundDriverDlg_Group1.IsEnabled = false;
             }
             else
             {
