@@ -236,7 +236,6 @@ namespace QMixWPF.Tests
             list.AddFile("c.wav", true);
             string file = Path.Combine(TestFiles.TempDir(), "list.lst");
             source.SaveBGMFile(file, list);
-            File.AppendAllText(file, "\n");
 
             BGMList read = source.OpenBGMFile(0, file);
             Assert.Equal("C:\\bgm", read.m_Folder);
