@@ -280,11 +280,10 @@ namespace SoundCLR
 			char* ptr;
 			// The file or device string is copied to unmanaged memory as UTF-16 so the native side
 			// can take a wide-character pointer.
-			IntPtr intPtr = Marshal.StringToHGlobalUni(id);
-			ptr = (char*)intPtr.ToPointer();
-			bool result = Module1.vj(audio, group, ptr);
-			Marshal.FreeHGlobal(intPtr);
-			return result;
+			using (new ge(&ptr, id))
+			{
+				return Module1.vj(audio, group, ptr);
+			}
 		}
 
 		/// <summary>SoundCLR.AudioCLI.ReleaseDrivers()</summary>
@@ -312,11 +311,10 @@ namespace SoundCLR
 		public unsafe bool Open(int ch, string fname)
 		{
 			char* ptr;
-			IntPtr intPtr = Marshal.StringToHGlobalUni(fname);
-			ptr = (char*)intPtr.ToPointer();
-			bool result = Module1.vw(audio, ch, ptr);
-			Marshal.FreeHGlobal(intPtr);
-			return result;
+			using (new ge(&ptr, fname))
+			{
+				return Module1.vw(audio, ch, ptr);
+			}
 		}
 
 		/// <summary>SoundCLR.AudioCLI.Start(System.Int32)</summary>
