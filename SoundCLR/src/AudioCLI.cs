@@ -3,7 +3,7 @@ namespace SoundCLR
 	public partial class AudioCLI
 	{
 		/// <summary>SoundCLR.AudioCLI.~AudioCLI(): releases what the constructor made.</summary>
-		private unsafe void ahd()
+		private unsafe void OnDispose()
 		{
 			if (audio != null)
 			{

@@ -68,9 +68,9 @@ namespace SoundCLR
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				OnDispose();
 			}
@@ -94,7 +94,7 @@ namespace SoundCLR
 			{
 				// The pointer is cleared after it is freed, so a second call or a later Dispose
 				// does not free it again.
-				Module1.free((void*)val);
+				Module1.free(val);
 				m_MidiDrivers = null;
 			}
 			m_MidiDriverSize = 0;
@@ -129,15 +129,14 @@ namespace SoundCLR
 			}
 			catch
 			{
-				Module1.delete((void*)val, 409708u);
+				Module1.delete(val, 409708u);
 				throw;
 			}
-			*(int*)((byte*)midiDevice + 92) = devID;
+			midiDevice->deviceID = devID;
 			// Grows the receiver array by exactly one pointer slot per call, e.g. with 2 receivers
 			// on a 64-bit process the new size is 2*8+8 = 24 bytes. The result is stored before
 			// the new slot is written, so the array and m_MidiReceiverSize stay in step.
-			void* val2 = Module1.realloc((void*)m_MidiReceiver, (uint)(m_MidiReceiverSize * sizeof(CMidiDevice*) + sizeof(CMidiDevice*)));
-			m_MidiReceiver = (CMidiDevice**)val2;
+			m_MidiReceiver = (CMidiDevice**)Module1.realloc(m_MidiReceiver, (uint)(m_MidiReceiverSize * sizeof(CMidiDevice*) + sizeof(CMidiDevice*)));
 			m_MidiReceiver[m_MidiReceiverSize] = midiDevice;
 			m_MidiReceiverSize++;
 			// The assign flags are read at Start time, so SetAssignFlag only affects devices
@@ -189,7 +188,7 @@ namespace SoundCLR
 			}
 			catch
 			{
-				Module1.delete((void*)val, 40208u);
+				Module1.delete(val, 40208u);
 				throw;
 			}
 			audio = ptr;
@@ -227,33 +226,23 @@ namespace SoundCLR
 		{
 			// The name pointer comes back as single-byte chars and is decoded with the system ANSI
 			// code page. n must be below GetWASAPIDeviceSize.
-			sbyte* ptr = Module1.vg(audio, n);
-			return new string(ptr);
+			return new string(Module1.vg(audio, n));
 		}
 
 		/// <summary>SoundCLR.AudioCLI.GetWASAPIDeviceID(System.Int32)</summary>
 		public unsafe string GetWASAPIDeviceID(int n)
 		{
-			sbyte* ptr = Module1.vh(audio, n);
-			return new string(ptr);
+			return new string(Module1.vh(audio, n));
 		}
 
 		/// <summary>SoundCLR.AudioCLI.GetWASAPIDriverFormat(System.Boolean)</summary>
 		public unsafe IntPtr GetWASAPIDriverFormat([MarshalAs(UnmanagedType.U1)] bool is_exclusive)
 		{
-			IntPtr result = default(IntPtr);
-			IntPtr intPtr;
 			if (is_exclusive)
 			{
-				IntPtr intPtr2 = new IntPtr((void*)Module1.vn(audio));
-				result = intPtr2;
+				return new IntPtr(Module1.vn(audio));
 			}
-			else
-			{
-				intPtr = new IntPtr((void*)Module1.vm(audio));
-				result = intPtr;
-			}
-			return result;
+			return new IntPtr(Module1.vm(audio));
 		}
 
 		/// <overloads>
@@ -280,7 +269,7 @@ namespace SoundCLR
 			char* ptr;
 			// The file or device string is copied to unmanaged memory as UTF-16 so the native side
 			// can take a wide-character pointer.
-			using (new ge(&ptr, id))
+			using (new context_node_wchar(&ptr, id))
 			{
 				return Module1.vj(audio, group, ptr);
 			}
@@ -302,8 +291,7 @@ namespace SoundCLR
 		public unsafe string GetASIODeviceName(int n)
 		{
 			// n must be below GetASIODeviceSize.
-			sbyte* ptr = Module1.vq(audio, n);
-			return new string(ptr);
+			return new string(Module1.vq(audio, n));
 		}
 
 		/// <summary>SoundCLR.AudioCLI.Open(System.Int32,System.String)</summary>
@@ -311,7 +299,7 @@ namespace SoundCLR
 		public unsafe bool Open(int ch, string fname)
 		{
 			char* ptr;
-			using (new ge(&ptr, fname))
+			using (new context_node_wchar(&ptr, fname))
 			{
 				return Module1.vw(audio, ch, ptr);
 			}
@@ -405,11 +393,11 @@ namespace SoundCLR
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
-				ahd();
+				OnDispose();
 			}
 			else
 			{
@@ -431,18 +419,18 @@ namespace std
 	internal struct exception_ptr
 	{
 		[SpecialName]
-		public unsafe static void __ExceptionPtrCopy(exception_ptr* A_0, exception_ptr* A_1)
+		public unsafe static void __ExceptionPtrCopy(exception_ptr* dest, exception_ptr* src)
 		{
-			if (A_0 != null)
+			if (dest != null)
 			{
-				Module1.__ExceptionPtrCopy((void*)A_0, (void*)A_1);
+				Module1.__ExceptionPtrCopy(dest, src);
 			}
 		}
 
 		[SpecialName]
-		public unsafe static void __ExceptionPtrDestroy(exception_ptr* A_0)
+		public unsafe static void __ExceptionPtrDestroy(exception_ptr* ptr)
 		{
-			Module1.__ExceptionPtrDestroy((void*)A_0);
+			Module1.__ExceptionPtrDestroy(ptr);
 		}
 	}
 }
@@ -460,21 +448,21 @@ namespace msclr.interop
 	/// <summary>
 	/// Holds a native char buffer and frees it through the native allocator on both dispose paths.
 	/// </summary>
-	internal class gd : context_node_base, IDisposable
+	internal class context_node_char : context_node_base, IDisposable
 	{
 		private unsafe sbyte* _ptr;
 
 		private unsafe void ReleasePointer()
 		{
-			Module1.agt((void*)_ptr);
+			Module1.agt(_ptr);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
-				Module1.agt((void*)_ptr);
+				Module1.agt(_ptr);
 			}
 			else
 			{
@@ -492,15 +480,13 @@ namespace msclr.interop
 	/// Copies a managed string into an HGLOBAL block and hands the caller a pointer into it. That
 	/// pointer is valid only until this object is disposed.
 	/// </summary>
-	internal class ge : context_node_base, IDisposable
+	internal class context_node_wchar : context_node_base, IDisposable
 	{
 		private IntPtr _ip;
 
-		public unsafe ge(char** _to_object, string _from_object)
+		public unsafe context_node_wchar(char** _to_object, string _from_object)
 		{
-			IntPtr intPtr;
-			intPtr = Marshal.StringToHGlobalUni(_from_object);
-			_ip = intPtr;
+			_ip = Marshal.StringToHGlobalUni(_from_object);
 			*_to_object = (char*)_ip.ToPointer();
 		}
 
@@ -514,16 +500,9 @@ namespace msclr.interop
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
-			{
-				FreeHandle();
-			}
-			else
-			{
-				FreeHandle();
-			}
+			FreeHandle();
 		}
 
 		public void Dispose()
@@ -566,9 +545,9 @@ namespace msclr.interop
 		/// Only an explicit Dispose cleans up. The finalizer path does nothing because the listed
 		/// objects have their own cleanup.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				CleanUp();
 			}
@@ -581,7 +560,7 @@ namespace msclr.interop
 		}
 	}
 }
-namespace d
+namespace CrtImplementationDetails
 {
 	[Serializable]
 	internal class Exception: System.Exception
@@ -628,24 +607,21 @@ namespace d
 
 		private System.Exception _NestedException;
 
-		/// <summary>d::ModuleLoadExceptionHandlerException::ModuleLoadExceptionHandlerException(System.Runtime.Serialization.SerializationInfo,System.Runtime.Serialization.StreamingContext)</summary>
+		/// <summary>CrtImplementationDetails::ModuleLoadExceptionHandlerException::ModuleLoadExceptionHandlerException(System.Runtime.Serialization.SerializationInfo,System.Runtime.Serialization.StreamingContext)</summary>
 		protected ModuleLoadExceptionHandlerException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			string name;
-			Type type = typeof(System.Exception);
-			name = "NestedException";
-			NestedException = (System.Exception)info.GetValue(name, type);
+			NestedException = (System.Exception)info.GetValue("NestedException", typeof(System.Exception));
 		}
 
-		/// <summary>d::ModuleLoadExceptionHandlerException::ModuleLoadExceptionHandlerException(System.String,System.Exception,System.Exception)</summary>
+		/// <summary>CrtImplementationDetails::ModuleLoadExceptionHandlerException::ModuleLoadExceptionHandlerException(System.String,System.Exception,System.Exception)</summary>
 		public ModuleLoadExceptionHandlerException(string message, System.Exception innerException, System.Exception nestedException)
 			: base(message, innerException)
 		{
 			NestedException = nestedException;
 		}
 
-		/// <summary>d::ModuleLoadExceptionHandlerException::get_NestedException()</summary>
+		/// <summary>CrtImplementationDetails::ModuleLoadExceptionHandlerException::get_NestedException()</summary>
 		public System.Exception NestedException
 		{
 			get
@@ -658,75 +634,18 @@ namespace d
 			}
 		}
 
-		/// <summary>d::ModuleLoadExceptionHandlerException::ToString()</summary>
+		/// <summary>CrtImplementationDetails::ModuleLoadExceptionHandlerException::ToString()</summary>
 		public override string ToString()
 		{
-			object[] array;
-			string text;
-			if (InnerException != null)
-			{
-				text = InnerException.ToString();
-			}
-			else
-			{
-				text = string.Empty;
-			}
-			string text2;
-			if (NestedException != null)
-			{
-				text2 = NestedException.ToString();
-			}
-			else
-			{
-				text2 = string.Empty;
-			}
-			array = new object[4];
-			string text3;
-			string text4;
-			string text5;
-			Type type = GetType();
-			array[0] = type;
-			if (Message != null)
-			{
-				text5 = Message;
-			}
-			else
-			{
-				text5 = string.Empty;
-			}
-			array[1] = text5;
-			if (text != null)
-			{
-				text4 = text;
-			}
-			else
-			{
-				text4 = string.Empty;
-			}
-			array[2] = text4;
-			if (text2 != null)
-			{
-				text3 = text2;
-			}
-			else
-			{
-				text3 = string.Empty;
-			}
-			array[3] = text3;
-			return string.Format("\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n", array);
+			return string.Format(formatString, GetType(), Message ?? string.Empty, InnerException?.ToString() ?? string.Empty, NestedException?.ToString() ?? string.Empty);
 		}
 
-		/// <summary>d::ModuleLoadExceptionHandlerException::GetObjectData(System.Runtime.Serialization.SerializationInfo,System.Runtime.Serialization.StreamingContext)</summary>
+		/// <summary>CrtImplementationDetails::ModuleLoadExceptionHandlerException::GetObjectData(System.Runtime.Serialization.SerializationInfo,System.Runtime.Serialization.StreamingContext)</summary>
 		[SecurityCritical]
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
-			string name;
-			System.Exception value;
 			base.GetObjectData(info, context);
-			Type type = typeof(System.Exception);
-			value = NestedException;
-			name = "NestedException";
-			info.AddValue(name, value, type);
+			info.AddValue("NestedException", NestedException, typeof(System.Exception));
 		}
 	}
 	/// <summary>
@@ -762,7 +681,7 @@ namespace d
 			}
 		}
 
-		/// <summary>d::ModuleUninitializer::ModuleUninitializer()</summary>
+		/// <summary>CrtImplementationDetails::ModuleUninitializer::ModuleUninitializer()</summary>
 		[SecuritySafeCritical]
 		private ModuleUninitializer()
 		{
@@ -773,7 +692,7 @@ namespace d
 			AppDomain.CurrentDomain.ProcessExit += value;
 		}
 
-		/// <summary>d::ModuleUninitializer::SingletonDomainUnload(System.Object^,System.EventArgs^)</summary>
+		/// <summary>CrtImplementationDetails::ModuleUninitializer::SingletonDomainUnload(System.Object^,System.EventArgs^)</summary>
 		[PrePrepareMethod]
 		[SecurityCritical]
 		private void SingletonDomainUnload(object source, EventArgs arguments)
