@@ -64,7 +64,7 @@ namespace SoundCLR
 
 		private void OnFinalize()
 		{
-			((IDisposable)this).Dispose();
+			Dispose();
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -199,7 +199,7 @@ namespace SoundCLR
 
 		private void OnFinalize()
 		{
-			((IDisposable)this).Dispose();
+			Dispose();
 		}
 
 		/// <summary>SoundCLR.AudioCLI.SetWndHandle(System.IntPtr)</summary>
@@ -526,18 +526,9 @@ namespace msclr.interop
 
 		private void CleanUp()
 		{
-			LinkedList<object>.Enumerator enumerator = _clean_up_list.GetEnumerator();
-			if (enumerator.MoveNext())
+			foreach (object item in _clean_up_list)
 			{
-				do
-				{
-					IDisposable disposable = enumerator.Current as IDisposable;
-					if (disposable != null)
-					{
-						disposable.Dispose();
-					}
-				}
-				while (enumerator.MoveNext());
+				(item as IDisposable)?.Dispose();
 			}
 		}
 
@@ -697,31 +688,15 @@ namespace CrtImplementationDetails
 		[SecurityCritical]
 		private void SingletonDomainUnload(object source, EventArgs arguments)
 		{
-			IEnumerator enumerator;
-			IDisposable disposable;
 			bool lockTaken = false;
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 				RuntimeHelpers.PrepareConstrainedRegions();
 				Monitor.Enter(@lock, ref lockTaken);
-				enumerator = GetEnumerator();
-				try
+				foreach (System.EventHandler handler in this)
 				{
-					while (enumerator.MoveNext())
-					{
-						((System.EventHandler)enumerator.Current).Invoke(source, arguments);
-					}
-				}
-				finally
-				{
-					// Disposes the enumerator even if a handler throws, before the lock is
-					// released.
-					disposable = enumerator as IDisposable;
-					if (disposable != null)
-					{
-						disposable.Dispose();
-					}
+					handler(source, arguments);
 				}
 			}
 			finally
