@@ -329,11 +329,11 @@ namespace QMixWPF
                         // channel; velocity 0 stops the channel immediately.
                         if (midi_val > 0)
                         {
-                            command_mes = 16;
+                            command_mes = Const.ID_MIDI_CH_FOUT;
                         }
                         else
                         {
-                            command_mes = 17;//MIDI_NOTEOFF;
+                            command_mes = Const.ID_MIDI_CH_STOP;
                         }
                     }
                     break;
@@ -347,22 +347,22 @@ namespace QMixWPF
                         // 0 is a key release, handled as a Note Off with velocity 0.
                         if (midi_val == 0)
                         {
-                            command_mes = 17;//MIDI_NOTEOFF;
+                            command_mes = Const.ID_MIDI_CH_STOP;
                         }
                         else if (midi_ch == 0)
                         {
                             if (m_Assign_NoteOn == true)
                             {
-                                command_mes = 1;//MIDI_ONNOTE;
+                                command_mes = Const.ID_MIDI_Q_START;
                             }
                             else
                             {
-                                command_mes = 5;//MIDI_RESTART;
+                                command_mes = Const.ID_MIDI_AUTORUN_RUN;
                             }
                         }
                         else
                         {
-                            command_mes = 18;//MIDI_START_CH;
+                            command_mes = Const.ID_MIDI_CH_START;
                         }
                     }
                     break;
@@ -384,17 +384,17 @@ namespace QMixWPF
                         {
                             if (m_Assign_CCSoundOff == true)
                             {
-                                command_mes = 2;//MIDI_OFFNOTE;
+                                command_mes = Const.ID_MIDI_ALLSTOP;
                             }
                             else
                             {
-                                command_mes = 7;//MIDI_AUTORUN_STOP;
+                                command_mes = Const.ID_MIDI_AUTORUN_STOP;
                             }
                         }
                         else if (controller == 121)
                         {
                             // Reset All Controllers (121) calls up a cue number on any channel.
-                            command_mes = 3;//MIDI_CALLQNO;
+                            command_mes = Const.ID_MIDI_REWIND;
                         }
                         else if (midi_ch == 0)
                         {
@@ -403,11 +403,11 @@ namespace QMixWPF
                             {
                                 if (m_Assign_CCSoundOff == true)
                                 {
-                                    command_mes = 2;//MIDI_OFFNOTE;
+                                    command_mes = Const.ID_MIDI_ALLSTOP;
                                 }
                                 else
                                 {
-                                    command_mes = 7;//MIDI_AUTORUN_STOP;
+                                    command_mes = Const.ID_MIDI_AUTORUN_STOP;
                                 }
                             }
                             else if (controller == 0x60)
@@ -415,7 +415,7 @@ namespace QMixWPF
                                 //	NEXT
                                 if (control_value > 0)
                                 {
-                                    command_mes = 8;//MIDI_NEXQNO;
+                                    command_mes = Const.ID_MIDI_QSHEET_NEXT;
                                 }
                             }
                             else if (controller == 0x61)
@@ -423,7 +423,7 @@ namespace QMixWPF
                                 //	PRE
                                 if (control_value > 0)
                                 {
-                                    command_mes = 9;//MIDI_BAKQNO;
+                                    command_mes = Const.ID_MIDI_QSHEET_PREV;
                                 }
                             }
                             else if (controller == 0x45)
@@ -432,19 +432,19 @@ namespace QMixWPF
                                 // zero turns MIDI fader control off and clears the stored
                                 // positions.
                                 midi_note = control_value;
-                                command_mes = 10;//MIDI_EFADERDISABLE;
+                                command_mes = Const.ID_MIDI_CH_FREE;
                             }
                             else if (controller == 7)
                             {
                                 // On channel 0 the volume controller drives the master volume,
                                 // because MidiVolume treats ch 0 as master.
                                 midi_val = control_value;
-                                command_mes = 11;//MIDI_FADER;
+                                command_mes = Const.ID_MIDI_VOLUME;
                             }
                             else if (controller == 8)
                             {
                                 midi_val = control_value;
-                                command_mes = 12;//MIDI_CROSS
+                                command_mes = Const.ID_MIDI_CROSS;
                             }
                         }
                         else
@@ -454,28 +454,28 @@ namespace QMixWPF
                             if (controller == 0)
                             {
                                 midi_note = control_value;
-                                command_mes = 13;//MIDI_EFADERRELATIVE;
+                                command_mes = Const.ID_MIDI_CH_RELATIVE;
                             }
                             else if (controller == 7)
                             {
                                 midi_val = control_value;
-                                command_mes = 11;//MIDI_FADER;
+                                command_mes = Const.ID_MIDI_VOLUME;
                             }
                             else if (controller == 8)
                             {
                                 midi_val = control_value;
-                                command_mes = 12;//MIDI_CROSS;
+                                command_mes = Const.ID_MIDI_CROSS;
                             }
                             else if (controller == 10)
                             {
                                 midi_val = control_value;
-                                command_mes = 14;//MIDI_PAN;
+                                command_mes = Const.ID_MIDI_PAN;
                             }
                             else if (controller == 0x60 && control_value > 0)
                             {
                                 // Only on nonzero channels; the same 0x60 controller on channel 0
                                 // is handled as next cue instead.
-                                command_mes = 15;//MIDI_CALLNEXTCH;
+                                command_mes = Const.ID_MIDI_CH_NEXT;
                             }
                         }
                     }
@@ -486,11 +486,11 @@ namespace QMixWPF
                         midi_ch = pc.Channel;
                         if (midi_ch == 0)
                         {
-                            command_mes = 3;//MIDI_CALLQNO;
+                            command_mes = Const.ID_MIDI_REWIND;
                         }
                         else
                         {
-                            command_mes = 15;//MIDI_CALLNEXTCH;
+                            command_mes = Const.ID_MIDI_CH_NEXT;
                         }
                     }
                     break;
@@ -539,18 +539,18 @@ namespace QMixWPF
                         MidiStartMessage start = (MidiStartMessage)midiMessage;
                         if (m_Assign_SysRealMes == true)
                         {
-                            command_mes = 1;
+                            command_mes = Const.ID_MIDI_Q_START;
                         }
                         else
                         {
-                            command_mes = 5;
+                            command_mes = Const.ID_MIDI_AUTORUN_RUN;
                         }
                     }
                     break;
                 case MidiMessageType.Continue:
                     {
                         MidiContinueMessage cont = (MidiContinueMessage)midiMessage;
-                        command_mes = 5;
+                        command_mes = Const.ID_MIDI_AUTORUN_RUN;
                     }
                     break;
                 case MidiMessageType.Stop:
@@ -558,11 +558,11 @@ namespace QMixWPF
                         MidiStopMessage stop = (MidiStopMessage)midiMessage;
                         if (m_Assign_Stop == true)
                         {
-                            command_mes = 2;
+                            command_mes = Const.ID_MIDI_ALLSTOP;
                         }
                         else
                         {
-                            command_mes = 7;
+                            command_mes = Const.ID_MIDI_AUTORUN_STOP;
                         }
                     }
                     break;
@@ -574,7 +574,7 @@ namespace QMixWPF
                 case MidiMessageType.SystemReset:
                     {
                         MidiSystemResetMessage reset = (MidiSystemResetMessage)midiMessage;
-                        command_mes = 3;
+                        command_mes = Const.ID_MIDI_REWIND;
                     }
                     break;
                 case MidiMessageType.None:
@@ -595,59 +595,59 @@ namespace QMixWPF
         public void MidiInProc(uint command_mes, uint onoff, uint midi_ch, uint vol)
         {
             int ch = (int)midi_ch;
-            if (ch >= MidiFader.Length && command_mes >= 11 && command_mes != 12) command_mes = 0;
+            if (ch >= MidiFader.Length && command_mes >= Const.ID_MIDI_VOLUME && command_mes != Const.ID_MIDI_CROSS) command_mes = 0;
 
             switch (command_mes)
             {
-                case 1://MIDI_ONNOTE:		//
+                case Const.ID_MIDI_Q_START:
                     parent.RemoteOnQStart();
                     break;
-                case 2://MIDI_OFFNOTE:		//
+                case Const.ID_MIDI_ALLSTOP:
                     parent.RemoteOnStopAll();
                     break;
-                case 3://MIDI_CALLQNO:		//
+                case Const.ID_MIDI_REWIND:
                     parent.RemoteCallQNo(0);
                     break;
-                case 6://MIDI_AUTORUN_RESTART:		//
+                case Const.ID_MIDI_AUTORUN_RESTART:
                     parent.RemoteOnAutoRunRestart();
                     break;
-                case 5://MIDI_RESTART:			//
+                case Const.ID_MIDI_AUTORUN_RUN:
                     parent.RemoteOnAutoRunRun();
                     break;
-                case 7://MIDI_AUTORUN_STOP:	//
+                case Const.ID_MIDI_AUTORUN_STOP:
                     parent.RemoteOnAutoRunStop();
                     break;
-                case 8://MIDI_NEXQNO:		//
+                case Const.ID_MIDI_QSHEET_NEXT:
                     parent.RemoteOnCallNextQ();
                     break;
-                case 9://MIDI_BAKQNO:		//
+                case Const.ID_MIDI_QSHEET_PREV:
                     parent.RemoteOnCallPreQ();
                     break;
-                case 10://MIDI_EFADERDISABLE:	//
+                case Const.ID_MIDI_CH_FREE:
                     MidiFaderDisable((int)onoff);
                     break;
-                case 11://MIDI_FADER:		//
+                case Const.ID_MIDI_VOLUME:
                     MidiVolume(ch, (int)vol);
                     break;
-                case 12://MIDI_CROSS:	//
+                case Const.ID_MIDI_CROSS:
                     MidiCross((int)vol);
                     break;
-                case 13://MIDI_EFADERRELATIVE:		//
+                case Const.ID_MIDI_CH_RELATIVE:
                     MidiFaderRelative(ch, (int)onoff);
                     break;
-                case 14://MIDI_PAN:	//
+                case Const.ID_MIDI_PAN:
                     MidiPan(ch, vol);
                     break;
-                case 15://MIDI_CALLNEXTCH:	//
+                case Const.ID_MIDI_CH_NEXT:
                     parent.RemoteFindNextChIndex(ch);
                     break;
-                case 16://MIDI_FADEOUT:		//
+                case Const.ID_MIDI_CH_FOUT:
                     parent.FadeOut(ch);
                     break;
-                case 17://MIDI_NOTEOFF:	//
+                case Const.ID_MIDI_CH_STOP:
                     parent.RemoteStopCH(ch);
                     break;
-                case 18://MIDI_START_CH:
+                case Const.ID_MIDI_CH_START:
                     parent.RemotePlayStartCH(ch);
                     break;
                 // Code 4 is accepted but does nothing.

@@ -197,25 +197,25 @@ namespace QMixWPF
                     // dialog's "FA" pair of options picks between the two.
                     if (m_Assign_SysRealMes)
                     {
-                        AddMessage(1, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_Q_START, 0, 0, 0);
                     }
                     else
                     {
-                        AddMessage(5, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_AUTORUN_RUN, 0, 0, 0);
                     }
                     return;
                 case 0xfb:      // CONT
-                    AddMessage(5, 0, 0, 0);
+                    AddMessage(Const.ID_MIDI_AUTORUN_RUN, 0, 0, 0);
                     return;
                 case 0xfc:      // STOP
                     // STOP queues command 2 or command 7, depending on the flag.
                     if (m_Assign_Stop)
                     {
-                        AddMessage(2, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_ALLSTOP, 0, 0, 0);
                     }
                     else
                     {
-                        AddMessage(7, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_AUTORUN_STOP, 0, 0, 0);
                     }
                     return;
             }
@@ -228,17 +228,17 @@ namespace QMixWPF
                 {
                     if (m_Assign_CCSoundOff)
                     {
-                        AddMessage(2, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_ALLSTOP, 0, 0, 0);
                     }
                     else
                     {
-                        AddMessage(7, 0, 0, 0);
+                        AddMessage(Const.ID_MIDI_AUTORUN_STOP, 0, 0, 0);
                     }
                     return;
                 }
                 if (data1 == 121)
                 {
-                    AddMessage(3, 0, 0, 0);
+                    AddMessage(Const.ID_MIDI_REWIND, 0, 0, 0);
                     return;
                 }
             }
@@ -267,11 +267,11 @@ namespace QMixWPF
                         {
                             if (m_Assign_CCSoundOff)
                             {
-                                AddMessage(2, chNo, 0, 0);
+                                AddMessage(Const.ID_MIDI_ALLSTOP, chNo, 0, 0);
                             }
                             else
                             {
-                                AddMessage(7, chNo, 0, 0);
+                                AddMessage(Const.ID_MIDI_AUTORUN_STOP, chNo, 0, 0);
                             }
                             return;
                         }
@@ -281,7 +281,7 @@ namespace QMixWPF
                             // nonzero. A value of 0 is dropped.
                             if (data2 > 0)
                             {
-                                AddMessage(8, chNo, 0, 0);
+                                AddMessage(Const.ID_MIDI_QSHEET_NEXT, chNo, 0, 0);
                             }
                             return;
                         }
@@ -289,7 +289,7 @@ namespace QMixWPF
                         {
                             if (data2 > 0)
                             {
-                                AddMessage(9, chNo, 0, 0);
+                                AddMessage(Const.ID_MIDI_QSHEET_PREV, chNo, 0, 0);
                             }
                             return;
                         }
@@ -297,7 +297,7 @@ namespace QMixWPF
                         {
                             // Controller 0x45 passes its raw 0-127 value on as onoff.
                             uint onoff = data2;
-                            AddMessage(10, chNo, onoff);
+                            AddMessage(Const.ID_MIDI_CH_FREE, chNo, onoff);
                             return;
                         }
                         else if (data1 == 7)
@@ -305,13 +305,13 @@ namespace QMixWPF
                             // Controllers 7 and 8 pass their 0-127 value in vol, as commands 11
                             // and 12.
                             uint volIndex = data2;
-                            AddMessage(11, chNo, 0, volIndex);
+                            AddMessage(Const.ID_MIDI_VOLUME, chNo, 0, volIndex);
                             return;
                         }
                         else if (data1 == 8)
                         {
                             uint panIndex = data2;
-                            AddMessage(12, chNo, 0, panIndex);
+                            AddMessage(Const.ID_MIDI_CROSS, chNo, 0, panIndex);
                             return;
                         }
                         break;
@@ -320,15 +320,15 @@ namespace QMixWPF
                         // flag. The note number and velocity are not kept.
                         if (m_Assign_NoteOn)
                         {
-                            AddMessage(1, chNo, 0, 0);
+                            AddMessage(Const.ID_MIDI_Q_START, chNo, 0, 0);
                         }
                         else
                         {
-                            AddMessage(5, chNo, 0, 0);
+                            AddMessage(Const.ID_MIDI_AUTORUN_RUN, chNo, 0, 0);
                         }
                         return;
                     case 0xc:
-                        AddMessage(3, chNo, 0, 0);
+                        AddMessage(Const.ID_MIDI_REWIND, chNo, 0, 0);
                         break;
                 }
                 return;
@@ -339,32 +339,32 @@ namespace QMixWPF
                     if (data1 == 0)
                     {
                         uint onoff = data2;
-                        AddMessage(13, chNo, onoff);
+                        AddMessage(Const.ID_MIDI_CH_RELATIVE, chNo, onoff);
                         return;
                     }
                     else if (data1 == 7)
                     {
                         uint volIndex = data2;
-                        AddMessage(11, chNo, 0, volIndex);
+                        AddMessage(Const.ID_MIDI_VOLUME, chNo, 0, volIndex);
                         return;
                     }
                     else if (data1 == 8)
                     {
                         uint panIndex = data2;
-                        AddMessage(12, chNo, 0, panIndex);
+                        AddMessage(Const.ID_MIDI_CROSS, chNo, 0, panIndex);
                         return;
                     }
                     else if (data1 == 0xa)
                     {
                         uint index = data2;
-                        AddMessage(14, chNo, 0, index);
+                        AddMessage(Const.ID_MIDI_PAN, chNo, 0, index);
                         return;
                     }
                     else if (data1 == 96)
                     {
                         if (data2 > 0)
                         {
-                            AddMessage(15, chNo, 0, 0);
+                            AddMessage(Const.ID_MIDI_CH_NEXT, chNo, 0, 0);
                         }
                     }
                     break;
@@ -376,11 +376,11 @@ namespace QMixWPF
                         // way.
                         if (velocity > 0)
                         {
-                            AddMessage(16, chNo, 0, velocity);
+                            AddMessage(Const.ID_MIDI_CH_FOUT, chNo, 0, velocity);
                         }
                         else
                         {
-                            AddMessage(17, chNo, 0, velocity);
+                            AddMessage(Const.ID_MIDI_CH_STOP, chNo, 0, velocity);
                         }
                     }
                     break;
@@ -388,11 +388,11 @@ namespace QMixWPF
                     {
                         uint velocity = data2;
                         // For channels 1-15, note-on queues command 18 with the velocity.
-                        AddMessage(18, chNo, 0, velocity);
+                        AddMessage(Const.ID_MIDI_CH_START, chNo, 0, velocity);
                     }
                     break;
                 case 0x0c:
-                    AddMessage(15, chNo, 0, 0);
+                    AddMessage(Const.ID_MIDI_CH_NEXT, chNo, 0, 0);
                     break;
             }
         }
