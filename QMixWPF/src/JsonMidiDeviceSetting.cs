@@ -13,7 +13,7 @@ namespace QMixWPF
 	public class JsonMidiDeviceSetting
 	{
 		// ファイル保存を行うバージョンの設定
-		public string Version { get; set; } = "9.2";
+		public string Version { get; set; } = Const.MidiVersion;
 
 		// 実際に使われる設定値
 		public bool m_Assign_SysRealMes { get; set; } = true;    // システムリアルタイムを割当てるか？

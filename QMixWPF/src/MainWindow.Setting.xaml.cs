@@ -75,7 +75,7 @@ namespace QMixWPF
 	public class Setting
 	{
 		public bool m_IsRead;
-		public string m_Version = "9.2";   // Quick Mixer 機能変更毎にバージョンが変わり代入される。
+		public string m_Version = Const.Version;   // Quick Mixer 機能変更毎にバージョンが変わり代入される。
 		public double m_MasterVolume = 8;  // マスターフェーダー値。
 		public double[] m_GroupVolume = new double[3]; // [0:G1, 1:G2, 2:G3] 3グループのボリューム値。
 		public double[] m_ChVolume = new double[7]; // [0:CH1] チャンネルフェーダーのボリューム値。

@@ -223,11 +223,11 @@ namespace QMixWPF {
             // not exist, nothing is saved, not even the MIDI settings.
             try {
                 if (Directory.Exists(user_documents)) {
-                    user_documents += "\\Rendaro";
+                    user_documents += "\\" + Const.Company;
                     if (Directory.Exists(user_documents) == false)
                         Directory.CreateDirectory(user_documents);
 
-                    user_documents += "\\QMix";
+                    user_documents += "\\" + Const.Product;
                     if (Directory.Exists(user_documents) == false)
                         Directory.CreateDirectory(user_documents);
 
@@ -236,7 +236,7 @@ namespace QMixWPF {
 
                     // 現在の設定を保存する
                     // Version
-                    setting.m_Version = "9.2";
+                    setting.m_Version = Const.Version;
                     setting.m_IsRead = true;
 
                     // 前回読み込みに使用したディレクトリ
@@ -366,7 +366,7 @@ namespace QMixWPF {
         /// </summary>
         private void InitialSettingRead() {
             string user_documents = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            user_documents += "\\Rendaro\\QMix\\Setting.xml";
+            user_documents += "\\" + Const.Company + "\\" + Const.Product + "\\Setting.xml";
 
             if (File.Exists(user_documents) == false)
                 return;

@@ -118,11 +118,11 @@ namespace QMixWPF
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             if (Directory.Exists(dir) == false) return;
 
-            dir += "\\Rendaro";
+            dir += "\\" + Const.Company;
             if (Directory.Exists(dir) == false)
                 Directory.CreateDirectory(dir);
 
-            dir += "\\QMix";
+            dir += "\\" + Const.Product;
             if (Directory.Exists(dir) == false)
                 Directory.CreateDirectory(dir);
 
@@ -193,7 +193,7 @@ namespace QMixWPF
             double.TryParse(Ver, out db_version);
 
             double db_compare_version = 0;
-            string version_data = "9.2";
+            string version_data = Const.MidiVersion;
             string[] arSplit2 = version_data.Split(new char[] { '.' });
             string Ver2 = version_data;
             if (arSplit2.Length > 2)
@@ -214,11 +214,11 @@ namespace QMixWPF
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             if (Directory.Exists(dir) == false) return;
 
-            dir += "\\Rendaro";
+            dir += "\\" + Const.Company;
             if (Directory.Exists(dir) == false)
                 Directory.CreateDirectory(dir);
 
-            dir += "\\QMix";
+            dir += "\\" + Const.Product;
             if (Directory.Exists(dir) == false)
                 Directory.CreateDirectory(dir);
 
@@ -228,7 +228,7 @@ namespace QMixWPF
                 var json = new JsonMidiDeviceSetting();
                 // Must stay equal to or above the value that CheckMidiVersion requires, or the
                 // file written here will be rejected when it is read back.
-                json.Version = "9.2";
+                json.Version = Const.MidiVersion;
                 json.m_Assign_SysRealMes = this.m_Assign_SysRealMes;
                 json.m_Assign_NoteOn = this.m_Assign_NoteOn;
                 json.m_Assign_Stop = this.m_Assign_Stop;
