@@ -798,7 +798,7 @@ namespace QMixWPF
             
             // The sound routing fields are reset to zero above, and only the check boxes are set
             // here. The routing itself is expected to follow the check box events.
-            if ((gr & 1u) > 0) {
+            if ((gr & Const.GR_M) > 0) {
                 switch (ch) {
                     case 1:
                         Ch1OutputM.IsChecked = true;
@@ -826,7 +826,7 @@ namespace QMixWPF
                         break;
                 }
             }
-            if ((gr & 2u) > 0) {
+            if ((gr & Const.GR_G1) > 0) {
                 switch (ch) {
                     case 1:
                         Ch1OutputG1.IsChecked = true;
@@ -848,7 +848,7 @@ namespace QMixWPF
                         break;
                 }
             }
-            if ((gr & 4u) > 0) {
+            if ((gr & Const.GR_G2) > 0) {
                 switch (ch) {
                     case 1:
                         Ch1OutputG2.IsChecked = true;
@@ -870,7 +870,7 @@ namespace QMixWPF
                         break;
                 }
             }
-            if ((gr & 16u) > 0) {
+            if ((gr & Const.GR_X) > 0) {
                 switch (ch) {
                     case 1:
                         Ch1OutputX.IsChecked = true;
@@ -898,7 +898,7 @@ namespace QMixWPF
                         break;
                 }
             }
-            if ((gr & 32u) > 0) {
+            if ((gr & Const.GR_Y) > 0) {
                 switch (ch) {
                     case 1:
                         Ch1OutputY.IsChecked = true;
@@ -928,7 +928,7 @@ namespace QMixWPF
             }
 
             // Bit 256 is used only for the group buses: it turns on a bus's own output.
-            if ((gr & 256u) > 0) {
+            if ((gr & Const.GR_ON) > 0) {
                 switch (ch) {
                     case 7:
                         G1OutputG1.IsChecked = true;

@@ -848,17 +848,17 @@ namespace QMixWPF
             // The output bits are 1 master, 2 G1, 4 G2, 16 X, 32 Y and 256 ON; the same values are
             // put back together after the dialog closes.
             uint seloutput = rec.m_SelGroup;
-            if((seloutput & 1u) != 0)
+            if((seloutput & Const.GR_M) != 0)
                 Dlg.RecordDlg_OutM.IsChecked = true;
-            if((seloutput & 2u) != 0)
+            if((seloutput & Const.GR_G1) != 0)
                 Dlg.RecordDlg_OutG1.IsChecked = true;
-            if((seloutput & 4u) != 0)
+            if((seloutput & Const.GR_G2) != 0)
                 Dlg.RecordDlg_OutG2.IsChecked = true;
-            if((seloutput & 16u) != 0)
+            if((seloutput & Const.GR_X) != 0)
                 Dlg.RecordDlg_OutX.IsChecked = true;
-            if((seloutput & 32u) != 0)
+            if((seloutput & Const.GR_Y) != 0)
                 Dlg.RecordDlg_OutY.IsChecked = true;
-            if((seloutput & 256u) != 0)
+            if((seloutput & Const.GR_ON) != 0)
                 Dlg.RecordDlg_OutON.IsChecked = true;
             if((bool)Dlg.ShowDialog())
             {
@@ -912,17 +912,17 @@ namespace QMixWPF
 
                 seloutput=0;
                 if(Dlg.RecordDlg_OutM.IsChecked == true)
-                    seloutput+=1;
+                    seloutput+=Const.GR_M;
                 if(Dlg.RecordDlg_OutG1.IsChecked == true)
-                    seloutput+=2;
+                    seloutput+=Const.GR_G1;
                 if(Dlg.RecordDlg_OutG2.IsChecked == true)
-                    seloutput+=4;
+                    seloutput+=Const.GR_G2;
                 if(Dlg.RecordDlg_OutX.IsChecked == true)
-                    seloutput+=16;
+                    seloutput+=Const.GR_X;
                 if(Dlg.RecordDlg_OutY.IsChecked == true)
-                    seloutput+=32;
+                    seloutput+=Const.GR_Y;
                 if(Dlg.RecordDlg_OutON.IsChecked == true)
-                    seloutput+=256;
+                    seloutput+=Const.GR_ON;
 
                 rec.m_SelGroup=seloutput;
 

@@ -624,12 +624,12 @@ namespace QMixWPF
 
                 // One bit per output: master 0x1, groups 0x2 and 0x4, X 0x10, Y 0x20, ON 0x100.
                 UInt32 selOut = 0;
-                if (dlg.RecordDlg_OutM.IsChecked == true) selOut |= 0x00001;
-                if (dlg.RecordDlg_OutG1.IsChecked == true) selOut |= 0x00002;
-                if (dlg.RecordDlg_OutG2.IsChecked == true) selOut |= 0x00004;
-                if (dlg.RecordDlg_OutX.IsChecked == true) selOut |= 0x00010;
-                if (dlg.RecordDlg_OutY.IsChecked == true) selOut |= 0x00020;
-                if (dlg.RecordDlg_OutON.IsChecked == true) selOut |= 0x00100;
+                if (dlg.RecordDlg_OutM.IsChecked == true) selOut |= Const.GR_M;
+                if (dlg.RecordDlg_OutG1.IsChecked == true) selOut |= Const.GR_G1;
+                if (dlg.RecordDlg_OutG2.IsChecked == true) selOut |= Const.GR_G2;
+                if (dlg.RecordDlg_OutX.IsChecked == true) selOut |= Const.GR_X;
+                if (dlg.RecordDlg_OutY.IsChecked == true) selOut |= Const.GR_Y;
+                if (dlg.RecordDlg_OutON.IsChecked == true) selOut |= Const.GR_ON;
                 desc.m_SelGroup = selOut;
 
                 source.m_WaveFileFolder = dlg.m_WaveFileFolder;

@@ -209,11 +209,11 @@ namespace QMixWPF
             string name = null;
             // Bit 0x8 and bits above 0x100 have no name and are skipped. Example: 0x13 gives
             // "M,G1,X".
-            if ((this.m_SelGroup & 1) != 0)
+            if ((this.m_SelGroup & Const.GR_M) != 0)
             {
                 name = "M";
             }
-            if ((this.m_SelGroup & 2) != 0)
+            if ((this.m_SelGroup & Const.GR_G1) != 0)
             {
                 if (name == null)
                 {
@@ -224,7 +224,7 @@ namespace QMixWPF
                     name = name + ",G1";
                 }
             }
-            if ((this.m_SelGroup & 4) != 0)
+            if ((this.m_SelGroup & Const.GR_G2) != 0)
             {
                 if (name == null)
                 {
@@ -235,7 +235,7 @@ namespace QMixWPF
                     name = name + ",G2";
                 }
             }
-            if ((this.m_SelGroup & 0x10) != 0)
+            if ((this.m_SelGroup & Const.GR_X) != 0)
             {
                 if (name == null)
                 {
@@ -246,7 +246,7 @@ namespace QMixWPF
                     name = name + ",X";
                 }
             }
-            if ((this.m_SelGroup & 0x20) != 0)
+            if ((this.m_SelGroup & Const.GR_Y) != 0)
             {
                 if (name == null)
                 {
@@ -257,7 +257,7 @@ namespace QMixWPF
                     name = name + ",Y";
                 }
             }
-            if ((this.m_SelGroup & 0x100) != 0)
+            if ((this.m_SelGroup & Const.GR_ON) != 0)
             {
                 if (name == null)
                 {
