@@ -191,15 +191,15 @@ namespace QMixWPF
 
         private bool CheckCommand(string fname)
         {
-            if (fname == "STOP"
-            || fname == "FIN"
-            || fname == "FOUT"
-            || fname == "FUP"
-            || fname == "FDOWN"
-            || fname == "PAUSE"
-            || fname == "CONT"
-            || fname == "DOWN"
-            || fname == "UP")
+            if (fname == Const.KEY_STOP
+            || fname == Const.KEY_FIN
+            || fname == Const.KEY_FOUT
+            || fname == Const.KEY_FUP
+            || fname == Const.KEY_FDOWN
+            || fname == Const.KEY_PAUSE
+            || fname == Const.KEY_CONT
+            || fname == Const.KEY_DOWN
+            || fname == Const.KEY_UP)
             {
                 return true;
             }

@@ -33,14 +33,14 @@ namespace QMixWPF
             this.RecordDlg_CH.Items.Add("G2");
             // These entries are the control commands that OnOK checks for by exact, case-sensitive
             // text.
-            this.RecordDlg_File.Items.Add("STOP");
-            this.RecordDlg_File.Items.Add("FOUT");
-            this.RecordDlg_File.Items.Add("FUP");
-            this.RecordDlg_File.Items.Add("FDOWN");
-            this.RecordDlg_File.Items.Add("UP");
-            this.RecordDlg_File.Items.Add("DOWN");
-            this.RecordDlg_File.Items.Add("PAUSE");
-            this.RecordDlg_File.Items.Add("CONT");
+            this.RecordDlg_File.Items.Add(Const.KEY_STOP);
+            this.RecordDlg_File.Items.Add(Const.KEY_FOUT);
+            this.RecordDlg_File.Items.Add(Const.KEY_FUP);
+            this.RecordDlg_File.Items.Add(Const.KEY_FDOWN);
+            this.RecordDlg_File.Items.Add(Const.KEY_UP);
+            this.RecordDlg_File.Items.Add(Const.KEY_DOWN);
+            this.RecordDlg_File.Items.Add(Const.KEY_PAUSE);
+            this.RecordDlg_File.Items.Add(Const.KEY_CONT);
 
             this.RecordDlg_QNo.Text = "1";
             this.RecordDlg_CH.SelectedIndex = 0;
@@ -76,14 +76,14 @@ namespace QMixWPF
 
             // The command names must match the list added in the constructor; any other text
             // counts as a file name.
-            if (RecordDlg_File.Text == "STOP"
-                || RecordDlg_File.Text == "FOUT"
-                || RecordDlg_File.Text == "FUP"
-                || RecordDlg_File.Text == "FDOWN"
-                || RecordDlg_File.Text == "UP"
-                || RecordDlg_File.Text == "DOWN"
-                || RecordDlg_File.Text == "PAUSE"
-                || RecordDlg_File.Text == "CONT")
+            if (RecordDlg_File.Text == Const.KEY_STOP
+                || RecordDlg_File.Text == Const.KEY_FOUT
+                || RecordDlg_File.Text == Const.KEY_FUP
+                || RecordDlg_File.Text == Const.KEY_FDOWN
+                || RecordDlg_File.Text == Const.KEY_UP
+                || RecordDlg_File.Text == Const.KEY_DOWN
+                || RecordDlg_File.Text == Const.KEY_PAUSE
+                || RecordDlg_File.Text == Const.KEY_CONT)
             {
                 // For a command, the path and the name are both the command text.
                 m_WaveFilePath = RecordDlg_File.Text;

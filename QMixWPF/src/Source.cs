@@ -875,7 +875,7 @@ namespace QMixWPF
         //
         public bool IsStopQ(int ch)
         {
-            if (GetWaveFileName(ch) == "STOP")
+            if (GetWaveFileName(ch) == Const.KEY_STOP)
             {
                 return true;
             }
@@ -886,7 +886,7 @@ namespace QMixWPF
         //
         public bool IsFoutQ(int ch)
         {
-            if (GetWaveFileName(ch) == "FOUT")
+            if (GetWaveFileName(ch) == Const.KEY_FOUT)
             {
                 return true;
             }
@@ -897,7 +897,7 @@ namespace QMixWPF
         //
         public bool IsFupQ(int ch)
         {
-            if (GetWaveFileName(ch) == "FUP")
+            if (GetWaveFileName(ch) == Const.KEY_FUP)
             {
                 return true;
             }
@@ -908,7 +908,7 @@ namespace QMixWPF
         //
         public bool IsFdownQ(int ch)
         {
-            if (GetWaveFileName(ch) == "FDOWN")
+            if (GetWaveFileName(ch) == Const.KEY_FDOWN)
             {
                 return true;
             }
@@ -919,7 +919,7 @@ namespace QMixWPF
         //
         public bool IsUpQ(int ch)
         {
-            if (GetWaveFileName(ch) == "UP")
+            if (GetWaveFileName(ch) == Const.KEY_UP)
             {
                 return true;
             }
@@ -930,7 +930,7 @@ namespace QMixWPF
         //
         public bool IsDownQ(int ch)
         {
-            if (GetWaveFileName(ch) == "DOWN")
+            if (GetWaveFileName(ch) == Const.KEY_DOWN)
             {
                 return true;
             }
@@ -941,7 +941,7 @@ namespace QMixWPF
         //
         public bool IsPauseQ(int ch)
         {
-            if (GetWaveFileName(ch) == "PAUSE")
+            if (GetWaveFileName(ch) == Const.KEY_PAUSE)
             {
                 return true;
             }
@@ -952,7 +952,7 @@ namespace QMixWPF
         //
         public bool IsContQ(int ch)
         {
-            if (GetWaveFileName(ch) == "CONT")
+            if (GetWaveFileName(ch) == Const.KEY_CONT)
             {
                 return true;
             }
