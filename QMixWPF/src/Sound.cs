@@ -126,7 +126,7 @@ namespace QMixWPF
 					{
 						if (WaveDeviceList[j].IsSelected[i])
 						{
-							audio.SetDeviceInfo(i, 0, j);
+							audio.SetDeviceInfo(i, Const.DEVICE_WAVE, j);
 							break;
 						}
 					}
@@ -144,7 +144,7 @@ namespace QMixWPF
 							var is_exclusive = info.IsWASAPIExclusive[i];
 							// Type codes 0, 2 and 3 follow DeviceInfo.device. Only WASAPI passes
 							// the exclusive flag.
-							audio.SetDeviceInfo(i, 2, j, is_exclusive);
+							audio.SetDeviceInfo(i, Const.DEVICE_WASAPI, j, is_exclusive);
 							break;
 						}
 					}
@@ -158,7 +158,7 @@ namespace QMixWPF
 					{
 						if (ASIODeviceList[j].IsSelected[i])
 						{
-							audio.SetDeviceInfo(i, 3, ASIODeviceList[j].dev_num);
+							audio.SetDeviceInfo(i, Const.DEVICE_ASIO, ASIODeviceList[j].dev_num);
 						}
 					}
 				}

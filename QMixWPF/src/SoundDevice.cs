@@ -48,7 +48,7 @@ namespace QMixWPF
 				for (int i = 0; i < 3; i++)
 				{
 					// Rebuilding the lists resets every output to type 0, device 0.
-					SetDeviceInfo(i, 0, 0);
+					SetDeviceInfo(i, Const.DEVICE_WAVE, 0);
 				}
 			}
 

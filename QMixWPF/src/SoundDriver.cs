@@ -32,18 +32,18 @@ namespace QMixWPF
             asio_output = null;
             switch (device)
             {
-                case 0:
+                case Const.DEVICE_WAVE:
                     wave_output = new WaveOut();
                     wave_output.DeviceNumber = dev_num;
                     break;
-                case 1:
+                case Const.DEVICE_DS:
                     //No Device
                     break;
-                case 2:
+                case Const.DEVICE_WASAPI:
                     MMDevice mmdevice = sound_device.GetMMDevice(dev_num);
                     CreateSoundDriverWASAPI(mmdevice, is_exclusive);
                     break;
-                case 3:
+                case Const.DEVICE_ASIO:
                     string name = "";
                     try
                     {

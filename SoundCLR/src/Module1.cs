@@ -148,7 +148,7 @@ internal static unsafe class Module1
     /// <summary>The WASAPI device that CreateDrivers chose for the first group that has one.</summary>
     private static MMDevice WASAPIDevice(SoundDevice sd)
     {
-        DeviceInfo info = sd.deviceInfo.FirstOrDefault(d => d.device == 2)
+        DeviceInfo info = sd.deviceInfo.FirstOrDefault(d => d.device == Const.DEVICE_WASAPI)
             ?? throw new InvalidOperationException("no WASAPI output has been created");
         return sd.GetMMDevice(info.dev_num);
     }
@@ -196,20 +196,20 @@ internal static unsafe class Module1
     // ASIO: NAudio's AsioOut takes its buffer size and rate from the driver and the file.
     public static bool vj(CAudio* a, int group, int dev_num, int bufsize, int rate, int buf_factor)
     {
-        return CreateDrivers(a, group, 3, dev_num, Get(a).soundDevice.driver_names_ASIO);
+        return CreateDrivers(a, group, Const.DEVICE_ASIO, dev_num, Get(a).soundDevice.driver_names_ASIO);
     }
 
     // WASAPI: NAudio's WasapiOut sets its format from the file when it is opened.
     public static bool vj(CAudio* a, int group, int dev_num, bool is_exclusive, int bufsize, int channels, int rate, int bit)
     {
-        return CreateDrivers(a, group, 2, dev_num, Get(a).soundDevice.driver_names_WASAPI, is_exclusive);
+        return CreateDrivers(a, group, Const.DEVICE_WASAPI, dev_num, Get(a).soundDevice.driver_names_WASAPI, is_exclusive);
     }
 
     public static bool vj(CAudio* a, int group, char* id)
     {
         List<string> ids = Get(a).soundDevice.driver_id_WASAPI;
         int dev_num = ids?.IndexOf(new string(id)) ?? -1;
-        return CreateDrivers(a, group, 2, dev_num, ids);
+        return CreateDrivers(a, group, Const.DEVICE_WASAPI, dev_num, ids);
     }
 
     /// <summary>Closes every channel and leaves every group with no output.</summary>
@@ -223,7 +223,7 @@ internal static unsafe class Module1
             }
             for (int group = 0; group < 3; group++)
             {
-                audio.SetDeviceInfo(group, 1, 0);
+                audio.SetDeviceInfo(group, Const.DEVICE_DS, 0);
             }
             audio.CreateSoundDriver();
         });
